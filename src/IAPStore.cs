@@ -34,7 +34,7 @@ public class IAPStore : IStoreListener
 
 		foreach(var product in allIAPProducts)
 		{
-			builder.AddProduct(D.shop.GetIAPStoreId(product), ProductType.NonConsumable);
+			builder.AddProduct(D.shop.GetIAPStoreId(product), UnityEngine.Purchasing.ProductType.NonConsumable);
 		}
 
 		UnityPurchasing.Initialize(this, builder);
@@ -112,7 +112,7 @@ public class IAPStore : IStoreListener
 			return PurchaseProcessingResult.Pending;
 		}
 
-		D.shop.PurchaseProduct(iapProduct, free: false);
+		D.shop.PurchaseProduct(iapProduct, usePrice: false);
 		iapProduct.Use();
 
 		return PurchaseProcessingResult.Complete;

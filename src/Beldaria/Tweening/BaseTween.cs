@@ -171,4 +171,25 @@ namespace Beldaria.Tweening
         
         protected abstract void Update(TTarget target, TValue start, TValue end, float t);
     }
+
+    /// <summary>
+    /// Gives the builder methods the concrete tween type, so a chain can be kept in a variable of that type.
+    /// </summary>
+    public abstract class BaseTween<TSelf, TTarget, TValue> : BaseTween<TTarget, TValue>
+        where TSelf : BaseTween<TSelf, TTarget, TValue>
+    {
+        public new TSelf Clone() => (TSelf) base.Clone();
+        public new TSelf From(TValue start) => (TSelf) base.From(start);
+        public new TSelf To(TValue end) => (TSelf) base.To(end);
+        public new TSelf WithTarget(TTarget target) => (TSelf) base.WithTarget(target);
+        public new TSelf WithTargets(params TTarget[] targets) => (TSelf) base.WithTargets(targets);
+        public new TSelf UsingTimeScale() => (TSelf) base.UsingTimeScale();
+        public new TSelf InDuration(float duration) => (TSelf) base.InDuration(duration);
+        public new TSelf WithEasing(Easing.EasingMethod easing) => (TSelf) base.WithEasing(easing);
+        public new TSelf WithPlayMode(PlayMode playMode) => (TSelf) base.WithPlayMode(playMode);
+        public new TSelf WithOnEndListener(Action action) => (TSelf) base.WithOnEndListener(action);
+        public new TSelf RemoveOnEndListener() => (TSelf) base.RemoveOnEndListener();
+        public new TSelf CapDeltaTime() => (TSelf) base.CapDeltaTime();
+        public new TSelf Reverse(bool reverseEasing = false) => (TSelf) base.Reverse(reverseEasing);
+    }
 }

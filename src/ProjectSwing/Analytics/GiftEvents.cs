@@ -1,6 +1,5 @@
 using Firebase.Analytics;
 using GameEvents.EventData;
-using ProjectSwing.Inventory;
 using ProjectSwing.Initialization;
 using UnityEngine.Assertions;
 

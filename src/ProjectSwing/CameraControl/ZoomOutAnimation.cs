@@ -1,6 +1,7 @@
 using Beldaria.Utility;
 using ProjectSwing.Initialization;
 using ProjectSwing.Player;
+using ProjectSwing.Tutorial;
 using UnityEngine;
 
 namespace ProjectSwing.CameraControl
@@ -58,7 +59,7 @@ namespace ProjectSwing.CameraControl
 
         protected override void DelayedUpdate()
         {
-            // During the tutorial, holding a touch advances the zoom-out, and in the jump phase
+            // During the tutorial, holding a touch advances the zoom-out, and in the first rotation
             // letting go runs it back.
             if (D.tutorialState.isRunningTutorial && _playerInput)
             {
@@ -67,7 +68,7 @@ namespace ProjectSwing.CameraControl
                     _zoomInterpolator.Step(Time.unscaledDeltaTime);
                     _positionInterpolator.Step(Time.unscaledDeltaTime);
                 }
-                else if (D.tutorialState.currentPhase == TutorialState.Phase.PlayerJump && !_playerInput.touchWasDown)
+                else if (D.tutorialState.currentPhase == TutorialState.Phase.FirstRotation && !_playerInput.touchWasDown)
                 {
                     _zoomInterpolator.Step(-Time.unscaledDeltaTime);
                     _positionInterpolator.Step(-Time.unscaledDeltaTime);

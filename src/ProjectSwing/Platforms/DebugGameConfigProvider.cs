@@ -6,6 +6,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Platforms
 {
+    using Beldaria.Web.Observables;
     /// <summary>
     /// Reads the config from a TextAsset under Resources. If the asset is missing, initialized
     /// stays false and the config stays null.

@@ -3,6 +3,7 @@ using Beldaria.Utility;
 
 namespace ProjectSwing.Platforms
 {
+    using Beldaria.Web.Observables;
     public class EditorSaveStorage : ISaveStorage
     {
         public EditorSaveStorage()

@@ -5,6 +5,7 @@ using Beldaria.Utility;
 
 namespace ProjectSwing.Platforms
 {
+    using Beldaria.Web.Observables;
     /// <summary>
     /// Picks the earliest provider in D.config.gameConfigProviders that has initialized, and
     /// switches only to a provider earlier in that list.

@@ -3,6 +3,7 @@ using Beldaria.Utility;
 
 namespace ProjectSwing.Platforms
 {
+    using Beldaria.Web.Observables;
     /// <summary>
     /// Supplies the remotely loaded game settings once the provider reports that it is ready.
     /// </summary>

@@ -3,6 +3,7 @@ using Beldaria.Utility;
 
 namespace ProjectSwing.Platforms
 {
+    using Beldaria.Web.Observables;
     /// <summary>
     /// Loads and writes the concrete save asynchronously, reporting results through callbacks.
     /// </summary>

@@ -7,6 +7,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Platforms
 {
+    using Beldaria.Web.Observables;
     public class LocalGameConfigProvider : IGameConfigProvider
     {
         private const string FALLBACK_FILE_NAME = "fallbackGameConfig.json";

@@ -7,6 +7,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Platforms
 {
+    using Beldaria.Web.Observables;
     public class LocalSaveStorage : ISaveStorage
     {
         public static string SAVE_LOCATION = Application.persistentDataPath + "/save3.json";

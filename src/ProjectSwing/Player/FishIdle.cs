@@ -26,7 +26,7 @@ namespace ProjectSwing.Player {
         private void Update() {
             // D may not be set up yet on early frames, so the check on didInit must come before
             // gameState is read.
-            if(!D.didInit || D.gameState.currentState != GameStateManager.GameState.Waiting) {
+            if(!D.didInit || D.gameState.currentState != GameStateManager.GameState.NotStarted) {
                 return;
             }
             

@@ -1,3 +1,4 @@
+using Beldaria.Utility;
 using ProjectSwing.Initialization;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using ProjectSwing.Initialization;
 using UnityEngine;
-using DespawningPoint = ProjectSwing.Level.DespawningPoint;
 
 namespace ProjectSwing.Player {
     /// <summary>

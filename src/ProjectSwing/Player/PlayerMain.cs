@@ -6,7 +6,6 @@ using ProjectSwing.Initialization;
 using ProjectSwing.Tutorial;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DespawningPoint = ProjectSwing.Level.DespawningPoint;
 
 namespace ProjectSwing.Player {
     

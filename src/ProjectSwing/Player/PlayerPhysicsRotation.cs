@@ -2,7 +2,7 @@ using System;
 using RenveVex.Tweening;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility.Easing;
+using Beldaria.Utility; using static Beldaria.Utility.Easing;
 using ProjectSwing.Initialization;
 using ProjectSwing.Shop.Backend;
 using UnityEngine;
@@ -55,7 +55,7 @@ namespace ProjectSwing.Player {
         private void UpdateSpaceshipRotation() {
             var product = D.shop.GetEquippedSpaceship();
 
-            _spaceshipRotation = product.information.rotationWhileSwinging;
+            _spaceshipRotation = ((SpaceshipInformation)product.information).rotationWhileSwinging;
         }
 
         protected override void DelayedFixedUpdate() {

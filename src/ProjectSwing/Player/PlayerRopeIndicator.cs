@@ -28,7 +28,7 @@ namespace ProjectSwing.Player
             float z = transform.position.z;
 
             transform.position = _currentTarget.position;
-            transform.position.SetZ(z);
+            transform.SetPosZ(z);
         }
     }
 }

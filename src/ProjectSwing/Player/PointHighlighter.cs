@@ -1,5 +1,4 @@
 using ProjectSwing.Initialization;
-using ProjectSwing.State;
 using UnityEngine;
 
 namespace ProjectSwing.Player {
@@ -17,7 +16,7 @@ namespace ProjectSwing.Player {
         }
         
         protected override void DelayedUpdate() {
-            if(_player.currentState != StateEnum.Connected || D.gameState.currentState == State.StateEnum.Paused) {
+            if(_player.connectedPoint == null || D.gameState.currentState == GameStateManager.GameState.Paused) {
                 UnhightlightPrevious();
                 return;
             }

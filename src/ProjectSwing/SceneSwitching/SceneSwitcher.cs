@@ -1,6 +1,5 @@
 using Beldaria;
 using Beldaria.Utility;
-using PoolLegends.SceneSwitching;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

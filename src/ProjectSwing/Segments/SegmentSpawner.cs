@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LevelRoundManagement;
 using ProjectSwing.Initialization;
 using ProjectSwing.Player;
 using UnityEngine;

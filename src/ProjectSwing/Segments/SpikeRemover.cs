@@ -1,5 +1,4 @@
 using System;
-using LevelRoundManagement;
 using Beldaria.Logging;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using ProjectSwing.Persistence;
 
 
 namespace ProjectSwing.Settings

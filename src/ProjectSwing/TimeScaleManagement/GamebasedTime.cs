@@ -10,7 +10,7 @@ namespace ProjectSwing.TimeScaleManagement
 		/// </summary>
 		public static float GetDeltaTime()
 		{
-			if (D.didInit && D.gameState.currentState == GameStateTracker.State.Ingame)
+			if (D.didInit && D.gameState.currentState == GameStateManager.GameState.Playing)
 			{
 				return Time.unscaledDeltaTime;
 			}
@@ -20,7 +20,7 @@ namespace ProjectSwing.TimeScaleManagement
 
 		public static float GetTime()
 		{
-			if (D.didInit && D.gameState.currentState == GameStateTracker.State.Ingame)
+			if (D.didInit && D.gameState.currentState == GameStateManager.GameState.Playing)
 			{
 				return Time.unscaledTime;
 			}

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Beldaria.Tweening.Tweens
 {
-    public class ActionTween : BaseTween<System.Action<float>, float>
+    public class ActionTween : BaseTween<ActionTween, System.Action<float>, float>
     {
         protected override void Update(System.Action<float> target, float start, float end, float t)
         {
@@ -14,7 +14,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
     
-    public class CanvasGroupAlphaTween : BaseTween<CanvasGroup, float>
+    public class CanvasGroupAlphaTween : BaseTween<CanvasGroupAlphaTween, CanvasGroup, float>
     {
         protected override void Update(CanvasGroup target, float start, float end, float t)
         {
@@ -22,7 +22,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
     
-    public class PosTween : BaseTween<Transform, Vector3>
+    public class PosTween : BaseTween<PosTween, Transform, Vector3>
     {
         protected override void Update(Transform target, Vector3 start, Vector3 end, float t)
         {
@@ -30,7 +30,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
 
-    public class LocalPosTween : BaseTween<Transform, Vector3>
+    public class LocalPosTween : BaseTween<LocalPosTween, Transform, Vector3>
     {
         protected override void Update(Transform target, Vector3 start, Vector3 end, float t)
         {
@@ -38,7 +38,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
     
-    public class RectTransformSizeDeltaTween : BaseTween<RectTransform, Vector2>
+    public class RectTransformSizeDeltaTween : BaseTween<RectTransformSizeDeltaTween, RectTransform, Vector2>
     {
         protected override void Update(RectTransform target, Vector2 start, Vector2 end, float t)
         {
@@ -46,7 +46,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
 
-    public class AnchoredPosTween : BaseTween<RectTransform, Vector2>
+    public class AnchoredPosTween : BaseTween<AnchoredPosTween, RectTransform, Vector2>
     {
         public bool ignoreX;
         public bool ignoreY;
@@ -66,7 +66,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
 
-    public class AnchorMinXTween : BaseTween<RectTransform, float>
+    public class AnchorMinXTween : BaseTween<AnchorMinXTween, RectTransform, float>
     {
         protected override void Update(RectTransform target, float start, float end, float t)
         {
@@ -77,15 +77,15 @@ namespace Beldaria.Tweening.Tweens
         }
     }
     
-    public class LocalRotationTween : BaseTween<Transform, Quaternion>
+    public class LocalRotationTween : BaseTween<LocalRotationTween, Transform, Quaternion>
     {
         protected override void Update(Transform target, Quaternion start, Quaternion end, float t)
         {
-            target.rotation = Quaternion.LerpUnclamped(start, end, t);
+            target.localRotation = Quaternion.LerpUnclamped(start, end, t);
         }
     }
     
-    public class LocalScaleTween : BaseTween<Transform, Vector3>
+    public class LocalScaleTween : BaseTween<LocalScaleTween, Transform, Vector3>
     {
         protected override void Update(Transform target, Vector3 start, Vector3 end, float t)
         {
@@ -93,7 +93,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
     
-    public class GraphicColorTween : BaseTween<Graphic, Color>
+    public class GraphicColorTween : BaseTween<GraphicColorTween, Graphic, Color>
     {
         protected override void Update(Graphic target, Color start, Color end, float t)
         {
@@ -101,7 +101,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
     
-    public class GraphicAlphaTween : BaseTween<Graphic, float>
+    public class GraphicAlphaTween : BaseTween<GraphicAlphaTween, Graphic, float>
     {
         protected override void Update(Graphic target, float start, float end, float t)
         {
@@ -109,7 +109,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
     
-    public class SpriteColorTween : BaseTween<SpriteRenderer, Color>
+    public class SpriteColorTween : BaseTween<SpriteColorTween, SpriteRenderer, Color>
     {
         protected override void Update(SpriteRenderer target, Color start, Color end, float t)
         {
@@ -117,7 +117,7 @@ namespace Beldaria.Tweening.Tweens
         }
     }
 
-    public class SpriteAlphaTween : BaseTween<SpriteRenderer, float>
+    public class SpriteAlphaTween : BaseTween<SpriteAlphaTween, SpriteRenderer, float>
     {
         protected override void Update(SpriteRenderer target, float start, float end, float t)
         {

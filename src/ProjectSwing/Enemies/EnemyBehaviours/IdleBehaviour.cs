@@ -1,7 +1,8 @@
 using System.Collections;
 using Beldaria;
 using Beldaria.Tweening.Tweens;
-using Beldaria.Utility.Easing;
+using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using ProjectSwing.Tutorial;
 using UnityEngine;
 
 namespace ProjectSwing.Enemies.EnemyBehaviours
@@ -41,7 +42,7 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
                 .To(Quaternion.Euler(0f, 0f, -25f) * _arm.localRotation)
                 .InDuration(2f)
                 .WithEasing(Easing.EaseInOutSine)
-                .WithPlayMode(PlayMode.PingPong);
+                .WithPlayMode(Beldaria.PlayMode.PingPong);
 
             // Bob range comes from the position at awake, so the enemy always bobs around its
             // spawn point.
@@ -50,14 +51,14 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
                 .From(transform.position + transform.up * 0.12f)
                 .To(transform.position - transform.up * 0.12f)
                 .WithEasing(Easing.EaseInOutSine)
-                .WithPlayMode(PlayMode.PingPong)
+                .WithPlayMode(Beldaria.PlayMode.PingPong)
                 .InDuration(0.7f);
 
             exclamationTween = new LocalScaleTween()
                 .WithTarget(_exclamationMark.transform)
                 .From(_exclamationMark.transform.localScale * 0.8f)
                 .To(_exclamationMark.transform.localScale * 1.2f)
-                .WithPlayMode(PlayMode.PingPongOnce)
+                .WithPlayMode(Beldaria.PlayMode.PingPongOnce)
                 .WithEasing(Easing.EaseOutExpo)
                 .InDuration(0.4f);
 
@@ -120,8 +121,8 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
             _arm.localRotation = _originalArmRotation;
             _gun.SetActive(true);
 
-            // During the tutorial's explode-aim phase the enemy waits here with its collider off.
-            while (D.tutorialState.isRunningTutorial && D.tutorialState.currentPhase == TutorialState.Phase.ExplodeAim)
+            // Until the tutorial lets the player fly free, the enemy waits here with its collider off.
+            while (D.tutorialState.isRunningTutorial && D.tutorialState.currentPhase != TutorialState.Phase.Free)
             {
                 yield return null;
             }

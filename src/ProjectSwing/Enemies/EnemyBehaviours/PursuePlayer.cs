@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Beldaria.Utility;
+using ProjectSwing.Tutorial;
 using UnityEngine;
 
 namespace ProjectSwing.Enemies.EnemyBehaviours
@@ -61,7 +62,7 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
             }
 
             if (D.tutorialState.isRunningTutorial &&
-                D.tutorialState.currentPhase == TutorialState.Phase.ExplodeAim)
+                D.tutorialState.currentPhase != TutorialState.Phase.Free)
             {
                 return State.Pursuing;
             }

@@ -1,5 +1,4 @@
 using Beldaria.Utility;
-using ProjectSwing.Scene.OnScreenMessages;
 using ProjectSwing.UI.Banners;
 using UnityEngine;
 

@@ -4,11 +4,11 @@ using Beldaria.Logging;
 using Beldaria.Serialization;
 using Beldaria.Threading;
 using Beldaria.Utility;
-using ProjectSwing.Scene;
 using UnityEngine;
 
 namespace ProjectSwing.Platforms.Firebase
 {
+    using Beldaria.Web.Observables;
     /// <summary>
     /// Reads the "config" node once and caches a non-null result. Failures and null results are not
     /// cached, so the next call reads again.

@@ -5,6 +5,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Platforms.Firebase
 {
+    using Beldaria.Web.Observables;
     /// <summary>
     /// Stores each save under users/&lt;userId&gt;. Usable only when Firebase is both connected and
     /// authenticated.

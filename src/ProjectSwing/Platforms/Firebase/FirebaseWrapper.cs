@@ -14,6 +14,7 @@ using Firebase.Unity.Editor;
 
 namespace ProjectSwing.Platforms.Firebase
 {
+    using Beldaria.Web.Observables;
     public partial class FirebaseWrapper { 
 
         /// <summary>

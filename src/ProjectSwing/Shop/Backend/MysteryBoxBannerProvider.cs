@@ -36,7 +36,7 @@ namespace ProjectSwing.Shop.Backend
 			{
 				_banner = new Banner(
 					prefab: _prefab,
-					onClicked: _ => { });
+					setup: _ => { });
 
 				bannerUpdated.SafeInvoke();
 			}

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using ProjectSwing.Persistence;
 
 namespace ProjectSwing.Shop.Backend
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using frame8.Logic.Misc.Other.Extensions;
 using frame8.Logic.Misc.Visual.UI;
+using ScrollRectItemsAdapter = frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter;
 using frame8.ScrollRectItemsAdapter.Util;
 using Beldaria.Audio;
 using Beldaria.Utility;

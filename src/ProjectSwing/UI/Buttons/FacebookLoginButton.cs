@@ -45,7 +45,7 @@ namespace ProjectSwing.UI.Buttons
                 // Requested before login so the cloud save that follows a login can show the saved
                 // notice.
                 D.saveNotifier.NotifyOnNextCloudSave();
-                D.facebookLoginService.Login();
+                D.facebookLoginService.Login(null);
             }
         }
     }

@@ -1,4 +1,3 @@
-using ProjectSwing.Extensions;
 using ProjectSwing.Gifts.Backend;
 using ProjectSwing.Initialization;
 using UnityEngine;
@@ -40,7 +39,7 @@ namespace ProjectSwing.UI.Buttons
             .To(new Color(1f, 0.7f, 0f))
             .InDuration(1f)
             .WithEasing(EaseInOutSine)
-            .WithPlayMode(PlayMode.PingPong);
+            .WithPlayMode(Beldaria.PlayMode.PingPong);
 
             _iconScaleTween = (LocalScaleTween)new LocalScaleTween()
             .WithTarget(_icon.transform)
@@ -48,7 +47,7 @@ namespace ProjectSwing.UI.Buttons
             .To(_icon.transform.localScale * 1.28f)
             .InDuration(1f)
             .WithEasing(EaseInOutSine)
-            .WithPlayMode(PlayMode.PingPong);
+            .WithPlayMode(Beldaria.PlayMode.PingPong);
         }
 
         protected override void DelayedOnEnable()

@@ -42,7 +42,7 @@ namespace ProjectSwing.UI.Buttons
             }
             else
             {
-                D.googleLoginService.Login();
+                D.googleLoginService.Login(null);
             }
         }
     }

@@ -11,7 +11,7 @@ namespace ProjectSwing.UI.Buttons
         /// <summary>
         /// Uses Awake, not OnInitModule, so the listener is added when the object wakes.
         /// </summary>
-        private void Awake()
+        protected override void NormalAwake()
         {
             GetComponentInChildren<Button>().onClick.AddListener(OnButtonClicked);
         }

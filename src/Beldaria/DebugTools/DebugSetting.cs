@@ -1,0 +1,12 @@
+namespace Beldaria.DebugTools
+{
+    public enum DebugSetting
+    {
+        RunInSlowMotion,
+        OnlyRewardSegments,
+        DisableCloudSync,
+        UseEditorSaveState,
+        ManyLives,
+        KillPlayerWhenDPressed
+    }
+}

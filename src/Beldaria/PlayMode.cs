@@ -1,0 +1,9 @@
+namespace Beldaria
+{
+    public enum PlayMode
+    {
+        Once,
+        PingPong,
+        PingPongOnce
+    }
+}

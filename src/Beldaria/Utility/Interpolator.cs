@@ -1,0 +1,103 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace Beldaria.Utility
+{
+    /// <summary>
+    /// Feeds easingMethod(start, end, progress) to an update action, with progress going 0 to 1 over duration
+    /// seconds. Run it as a coroutine with Interpolate(), or move it by hand with Step().
+    /// </summary>
+    public class Interpolator
+    {
+        /// <summary>The most a capped run moves forward in one frame.</summary>
+        public const float MaxDeltaTime = 1f / 6f;
+
+        public float start = 0f;
+        public float end = 1f;
+        public float duration = 1f;
+        public Easing.EasingMethod easingMethod = Mathf.LerpUnclamped;
+        public bool useTimeScale;
+        public bool capDeltaTime;
+        public PlayMode playMode = PlayMode.Once;
+        public Action finishedAction;
+
+        private readonly Action<float> _update;
+        private float _speed = 1f;
+        private float _stepProgress;
+
+        public Interpolator(Action<float> update)
+        {
+            _update = update;
+        }
+
+        /// <summary>
+        /// Each enumeration is a new run from the start. The last value of a run is exactly easingMethod at
+        /// t = 1 (end, or start again after a ping-pong); PingPong never finishes.
+        /// </summary>
+        public IEnumerator Interpolate()
+        {
+            _speed = 1f;
+            var legs = playMode == PlayMode.Once ? 1 : 2;
+            for (var leg = 0; playMode == PlayMode.PingPong || leg < legs; leg++)
+            {
+                var backwards = leg % 2 == 1;
+                var progress = 0f;
+                while (progress < 1f)
+                {
+                    progress = duration > 0f ? Mathf.Min(1f, progress + GetDeltaTime() / duration) : 1f;
+                    _update(backwards ? easingMethod(end, start, progress) : easingMethod(start, end, progress));
+                    if (progress < 1f || playMode == PlayMode.PingPong || leg < legs - 1)
+                    {
+                        yield return null;
+                    }
+                }
+            }
+            finishedAction.SafeInvoke();
+        }
+
+        /// <summary>Moves the progress by deltaTime (may be negative), kept within 0..1, without a running coroutine.</summary>
+        public void Step(float deltaTime)
+        {
+            var previous = _stepProgress;
+            _stepProgress = duration > 0f ? Mathf.Clamp01(_stepProgress + deltaTime / duration) : (deltaTime < 0f ? 0f : 1f);
+            _update(easingMethod(start, end, _stepProgress));
+            if (previous < 1f && _stepProgress >= 1f)
+            {
+                finishedAction.SafeInvoke();
+            }
+        }
+
+        /// <summary>Multiplies the rate of the run in progress; a new run starts at normal speed.</summary>
+        public void Speedup(float multiplier)
+        {
+            _speed *= multiplier;
+        }
+
+        /// <summary>A copy of the settings, including finishedAction, for another update action.</summary>
+        public Interpolator Clone(Action<float> update)
+        {
+            return new Interpolator(update)
+            {
+                start = start,
+                end = end,
+                duration = duration,
+                easingMethod = easingMethod,
+                useTimeScale = useTimeScale,
+                capDeltaTime = capDeltaTime,
+                playMode = playMode,
+                finishedAction = finishedAction
+            };
+        }
+
+        private float GetDeltaTime()
+        {
+            var deltaTime = useTimeScale ? Time.deltaTime : Time.unscaledDeltaTime;
+            if (capDeltaTime)
+            {
+                deltaTime = Mathf.Min(deltaTime, MaxDeltaTime);
+            }
+            return deltaTime * _speed;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace ProjectSwing.Achievements {
+    public class Achievement {
+        public string googleResourceId { get; set; }
+    }
+}

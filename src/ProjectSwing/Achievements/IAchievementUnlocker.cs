@@ -1,0 +1,5 @@
+namespace ProjectSwing.Achievements {
+    public interface IAchievementUnlocker {
+        void Initialize();
+    }
+}

@@ -1,0 +1,6 @@
+namespace ProjectSwing.Ads {
+    public enum AdType {
+        Normal,
+        OptIn
+    }
+}

@@ -1,0 +1,7 @@
+namespace ProjectSwing.Gifts.Backend {
+    public enum GiftType {
+        Basic,
+        Daily,
+        OptIn
+    }
+}

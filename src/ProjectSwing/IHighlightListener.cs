@@ -1,0 +1,8 @@
+namespace ProjectSwing
+{
+    public interface IHighlightListener
+    {
+        void Highlight();
+        void UnHighlight();
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Beldaria.Logging;
+using Beldaria.Utility;
+using UnityEngine;
+
+namespace ProjectSwing.Platforms
+{
+    /// <summary>
+    /// Server time (UTC) from the Date header of a time server's answer, advanced by real time
+    /// since that answer. The first server that answers wins; any after the first is a fallback.
+    /// </summary>
+    public class ServerTimeProvider
+    {
+        private const float RETRY_SECONDS = 30f;
+
+        /// <summary>
+        /// The time servers in order of preference; set before the provider is created.
+        /// </summary>
+        public static string[] timeServerUrls = { "http://localhost:8080/", "http://localhost:8081/" };
+
+        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
+
+        private DateTime? _retrievedTime;
+        private float _retrievedAtRealtime;
+
+        /// <summary>
+        /// Previous and new time; the new one is null when no server answered.
+        /// </summary>
+        public event Action<DateTime?, DateTime?> retrievedServerTime;
+
+        public event Action<string> usedFallbackServer;
+
+        public DateTime? currentServerTime =>
+            _retrievedTime?.AddSeconds(Time.realtimeSinceStartup - _retrievedAtRealtime);
+
+        public ServerTimeProvider()
+        {
+            RetrieveServerTime();
+        }
+
+        private void RetrieveServerTime()
+        {
+            var urls = timeServerUrls;
+            Task.Run(() => FetchTime(urls)).ContinueWith(task =>
+            {
+                var result = task.Result;
+                D.mainThreadDispatcher.Enqueue(() => OnFetched(result.time, result.urlIndex, urls));
+            });
+        }
+
+        private static async Task<(DateTime? time, int urlIndex)> FetchTime(string[] urls)
+        {
+            for (int i = 0; i < urls.Length; i++)
+            {
+                try
+                {
+                    using (var request = new HttpRequestMessage(HttpMethod.Head, urls[i]))
+                    using (var response = await Client.SendAsync(request).ConfigureAwait(false))
+                    {
+                        if (response.Headers.Date.HasValue)
+                        {
+                            return (response.Headers.Date.Value.UtcDateTime, i);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // This server is down or unreachable: try the next one.
+                }
+            }
+            return (null, -1);
+        }
+
+        private void OnFetched(DateTime? time, int urlIndex, string[] urls)
+        {
+            var previous = currentServerTime;
+            if (time.HasValue)
+            {
+                _retrievedTime = time;
+                _retrievedAtRealtime = Time.realtimeSinceStartup;
+                Log.Info("Retrieved server time " + time.Value.ToString("u") + " from " + urls[urlIndex]);
+                if (urlIndex > 0)
+                {
+                    usedFallbackServer.SafeInvoke(urls[urlIndex]);
+                }
+            }
+            else
+            {
+                Log.Warning("Could not retrieve server time from any time server, retrying in " + RETRY_SECONDS + " s");
+                CoroutineRunner.RunAfter(RetrieveServerTime, RETRY_SECONDS);
+            }
+            retrievedServerTime.SafeInvoke(previous, time);
+        }
+    }
+}
