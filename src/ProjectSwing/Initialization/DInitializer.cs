@@ -58,9 +58,10 @@ namespace ProjectSwing.Initialization
             _instance = this;
 
             ApplyLocalSettings();
-            // Queued first, so the tutorial services exist before any scene object's DelayedAwake.
-            Register();
             CreateServices();
+            // Queued before any scene object wakes, so the tutorial services exist before any
+            // DelayedAwake of the scene; the services' own wiring is queued before these.
+            Register();
             StartCoroutine(FinishInitialization());
         }
 

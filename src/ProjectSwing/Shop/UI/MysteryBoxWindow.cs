@@ -16,6 +16,7 @@ namespace ProjectSwing.Shop.UI
     {
         public const int BOX_PRICE = 1000;
 
+        [SerializeField] private MysteryBox     _mysteryBoxPrefab;
         [SerializeField] private Transform      _boxSpawnPosition;
         [SerializeField] private RectTransform  _boxEndPosition;
         [SerializeField] private Button         _backButton;
@@ -47,8 +48,7 @@ namespace ProjectSwing.Shop.UI
             SaveHelper.UseCurrency(BOX_PRICE);
             ICosmeticProduct cosmetic = new MysteryBoxOpener().OpenMysteryBox(out bool ownedItemAlready);
 
-            MysteryBox prefab = Resources.Load<MysteryBox>("MysteryBox");
-            MysteryBox box = Instantiate(prefab, _boxSpawnPosition.position, Quaternion.identity, transform);
+            MysteryBox box = Instantiate(_mysteryBoxPrefab, _boxSpawnPosition.position, Quaternion.identity, transform);
             box.AssignCosmetic(cosmetic);
             box.SetCounterValue();
 

@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ProjectSwing.Tests
+{
+    // The one booted game of the test run: the engine host does Unity's part, the game's own initializer the rest.
+    public static class Game
+    {
+        public const float Frame = 1f / 60f;
+        public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "projectswing-tests-" + Guid.NewGuid().ToString("N"));
+        static bool _booted;
+
+        [ModuleInitializer]
+        internal static void UseOwnDataFolder()
+        {
+            Environment.SetEnvironmentVariable("PROJECTSWING_DATA", DataPath);
+        }
+
+        public static void Boot()
+        {
+            if (_booted) return;
+            _booted = true;
+            EngineHost.Boot();
+            for (int i = 0; i < 600 && !D.didInit; i++) EngineHost.Step(Frame);
+            Assert.True(D.didInit, "the game did not finish initializing");
+        }
+
+        public static void Run(float seconds) => EngineHost.Run(seconds, Frame);
+
+        public static void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++) EngineHost.Step(Frame);
+        }
+
+        public static T Add<T>(string name = null, Transform parent = null) where T : Component
+        {
+            var go = new GameObject(name ?? typeof(T).Name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
+    }
+}
