@@ -1,7 +1,7 @@
 using Beldaria.Audio;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using ProjectSwing;
 using ProjectSwing.Enemies.EnemyBehaviours;
 using ProjectSwing.Player;

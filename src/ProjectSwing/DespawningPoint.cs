@@ -4,7 +4,7 @@ using Beldaria.Audio;
 using Beldaria.Logging;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using ProjectSwing.Initialization;
 using UnityEngine;
 

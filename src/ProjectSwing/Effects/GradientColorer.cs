@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using ProjectSwing.Initialization;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using ProjectSwing.Player;
 using UnityEngine;
 

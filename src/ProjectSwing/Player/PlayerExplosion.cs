@@ -2,7 +2,7 @@ using System.Collections;
 using Beldaria.Audio;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 
 namespace ProjectSwing.Player {

@@ -2,7 +2,7 @@ using System;
 using RenveVex.Tweening;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using ProjectSwing.Initialization;
 using ProjectSwing.Shop.Backend;
 using UnityEngine;

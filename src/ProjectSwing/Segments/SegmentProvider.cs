@@ -5,7 +5,7 @@ using System.Linq;
 using Beldaria.DebugTools;
 using Beldaria.Logging;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,6 @@
 using System;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 using UnityEngine.UI;
 

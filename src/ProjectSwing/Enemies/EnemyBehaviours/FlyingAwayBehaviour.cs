@@ -2,7 +2,7 @@ using Beldaria.Beldaria_Plugins.TweeningSystem._Core.Tweens;
 using Beldaria.Plugins.EngineExtensions;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 
 namespace ProjectSwing.Enemies.EnemyBehaviours

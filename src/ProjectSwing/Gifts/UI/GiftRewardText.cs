@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Beldaria.Tweening;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Utility;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 
 namespace ProjectSwing.Gifts.UI {
     /// <summary>

@@ -6,7 +6,7 @@ using Beldaria.Utility;
 using UnityEngine.UI;
 using Beldaria.Tweening.Tweens;
 using Beldaria.Tweening;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using Beldaria.Audio;
 
 namespace ProjectSwing.Gifts.UI {
