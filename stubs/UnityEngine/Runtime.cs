@@ -111,13 +111,15 @@ namespace UnityEngine
             get
             {
                 if (dataPathValue != null) return dataPathValue;
-                foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+                foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), SourceDirectory() })
                     for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                         if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "Resources")))
                             return dataPathValue = Path.Combine(dir.FullName, "Assets");
                 return Path.Combine(Directory.GetCurrentDirectory(), "Assets");
             }
         }
+
+        static string SourceDirectory([System.Runtime.CompilerServices.CallerFilePath] string file = "") => Path.GetDirectoryName(file);
 
         public static void Quit()
         {
