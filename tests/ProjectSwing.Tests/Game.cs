@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,8 @@ namespace ProjectSwing.Tests
         internal static void UseOwnDataFolder()
         {
             Environment.SetEnvironmentVariable("PROJECTSWING_DATA", DataPath);
+            // The stand-ins' task continuations run on the thread pool; on two cores it starts threads too slowly.
+            ThreadPool.SetMinThreads(8, 8);
         }
 
         public static void Boot()
