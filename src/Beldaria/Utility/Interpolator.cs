@@ -47,10 +47,7 @@ namespace Beldaria.Utility
                 {
                     progress = duration > 0f ? Mathf.Min(1f, progress + GetDeltaTime() / duration) : 1f;
                     _update(backwards ? easingMethod(end, start, progress) : easingMethod(start, end, progress));
-                    if (progress < 1f || playMode == PlayMode.PingPong || leg < legs - 1)
-                    {
-                        yield return null;
-                    }
+                    yield return null;
                 }
             }
             finishedAction.SafeInvoke();
