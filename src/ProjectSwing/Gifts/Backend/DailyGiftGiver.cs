@@ -81,6 +81,8 @@ namespace ProjectSwing.Gifts.Backend {
 		}
 
 		public void GiveGift() {
+			// The provider advances the retrieved time by real time; the last known one stays for when it has none.
+			_lastServerTime = currentServerTime ?? _lastServerTime;
 			if (!GiftRedeemable(_lastServerTime) || !GiftCooldownOver(_lastServerTime)) {
 				Log.Error("Attempting to redeem a gift when it is not available");
 				return;

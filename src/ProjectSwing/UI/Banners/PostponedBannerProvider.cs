@@ -55,6 +55,7 @@ namespace ProjectSwing.UI.Banners
             // still allows showing.
             _resetsLeft--;
             _showed = false;
+            _provider.ResetBanner();
         }
     }
 }
