@@ -21,6 +21,7 @@ namespace GooglePlayGames
         private readonly PlayGamesClientConfiguration _config;
         private readonly PlayGamesLocalUser _localUser;
         private bool _authenticated;
+        private State _state;
 
         private PlayGamesPlatform(PlayGamesClientConfiguration config)
         {
@@ -175,10 +176,14 @@ namespace GooglePlayGames
                 int total = Total(id);
                 if (!p.unlocked)
                 {
+                    int before = p.steps;
                     change(p, total);
                     p.steps = Math.Max(0, Math.Min(p.steps, total));
                     p.unlocked = p.steps >= total;
-                    Save(state);
+                    if (p.steps != before || p.unlocked)
+                    {
+                        Save(state);
+                    }
                 }
                 OurUtils.Logger.d("Achievement " + id + ": " + p.steps + "/" + total + (p.unlocked ? " unlocked" : ""));
             }
@@ -204,9 +209,10 @@ namespace GooglePlayGames
             get { return Path.Combine(Application.persistentDataPath, "playgames.json"); }
         }
 
-        private static State Load()
+        // Read once per instance (a start of the app); every change is written back.
+        private State Load()
         {
-            return File.Exists(FilePath) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(FilePath)) : new State();
+            return _state ?? (_state = File.Exists(FilePath) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(FilePath)) : new State());
         }
 
         private static void Save(State state)

@@ -69,24 +69,18 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
 
         public string id { get; }
-        public string storeSpecificId => id;
-        public ProductType type { get; }
     }
 
     public class ProductMetadata
     {
         public string localizedPriceString { get; internal set; }
         public string localizedTitle { get; internal set; }
-        public string localizedDescription { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
-        public decimal localizedPrice { get; internal set; }
     }
 
     public class Product
@@ -100,21 +94,20 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
         public bool availableToPurchase => true;
-        public bool hasReceipt => false;
     }
 
     public class ProductCollection
     {
+        private readonly Product[] _all;
+
         internal ProductCollection(Product[] products)
         {
-            all = products;
+            _all = products;
         }
-
-        public Product[] all { get; }
 
         public Product WithID(string id)
         {
-            return all.FirstOrDefault(p => p.definition.id == id);
+            return _all.FirstOrDefault(p => p.definition.id == id);
         }
     }
 
@@ -140,7 +133,7 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             definitions.RemoveAll(d => d.id == id);
-            definitions.Add(new ProductDefinition(id, type));
+            definitions.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -160,9 +153,8 @@ namespace UnityEngine.Purchasing
 
     public class StandInStore : IStoreController, IExtensionProvider
     {
-        // Settings of the stand-in: a product's price by store id (else DefaultPrice), in Currency.
-        public static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
-        public static decimal DefaultPrice = 0.99m;
+        // Settings of the stand-in: every product's price, in Currency.
+        public static decimal Price = 0.99m;
         public static string Currency = "USD";
 
         internal static StandInStore current;
@@ -190,15 +182,10 @@ namespace UnityEngine.Purchasing
 
         private static ProductMetadata MetadataFor(string id)
         {
-            decimal price = Prices.TryGetValue(id, out var p) ? p : DefaultPrice;
-            string title = id.Substring(id.LastIndexOf('.') + 1);
             return new ProductMetadata
             {
-                localizedPrice = price,
-                isoCurrencyCode = Currency,
-                localizedPriceString = price.ToString("0.00", CultureInfo.InvariantCulture) + " " + Currency,
-                localizedTitle = title,
-                localizedDescription = title
+                localizedPriceString = Price.ToString("0.00", CultureInfo.InvariantCulture) + " " + Currency,
+                localizedTitle = id.Substring(id.LastIndexOf('.') + 1)
             };
         }
     }

@@ -11,11 +11,13 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        const string DefaultFirstScene = "Menu";
+        const string DefaultFirstScene = "GameScene";
         public static Dictionary<string, Action> SceneContent = new Dictionary<string, Action>();
         public static string FirstScene = DefaultFirstScene;
         public static bool QuitRequested;
         public static string LastOpenedUrl;
+        public static readonly List<string> GuiDrawn = new List<string>();
+        public static string GuiPressed;
 
         internal sealed class SceneData
         {
@@ -131,6 +133,9 @@ namespace UnityEngine
             }
             coroutines.RemoveAll(c => c.done);
             Broadcast("LateUpdate");
+            GuiDrawn.Clear();
+            Broadcast("OnGUI");
+            GuiPressed = null;
 
             for (int round = 0; round < 10; round++)
             {
@@ -192,6 +197,12 @@ namespace UnityEngine
                 }
                 return;
             }
+        }
+
+        public static void SetFocus(bool hasFocus)
+        {
+            foreach (var mb in behaviours.ToArray())
+                if (Runs(mb)) SendMessage(mb, "OnApplicationFocus", hasFocus);
         }
 
         public static void Post(Action action)

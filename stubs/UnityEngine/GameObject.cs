@@ -12,6 +12,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfField = true;
         internal EngineHost.SceneData ownScene;
+        internal bool placeholder;
         public int layer;
         public string tag = "Untagged";
 
@@ -94,10 +95,19 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             foreach (var c in components) if (c is T t) return t;
-            return default;
+            return (T)(object)Grow(typeof(T));
         }
 
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
+        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType) ?? Grow(type);
+
+        // A stand-in for an absent prefab carries the component its user asks of it, as the real prefab would.
+        Component Grow(Type type)
+        {
+            if (!placeholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
+            var c = AddComponent(type);
+            Resources.FillPlaceholders(c, this, 1, name);
+            return c;
+        }
 
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
@@ -105,12 +115,17 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
+            var found = FindInChildren<T>(includeInactive);
+            return found != null ? found : (T)(object)Grow(typeof(T));
+        }
+
+        T FindInChildren<T>(bool includeInactive)
+        {
             if (!includeInactive && !activeInHierarchy) return default;
-            var own = GetComponent<T>();
-            if (own != null) return own;
+            foreach (var c in components) if (c is T own) return own;
             foreach (var child in transform.children)
             {
-                var found = child.go.GetComponentInChildren<T>(includeInactive);
+                var found = child.go.FindInChildren<T>(includeInactive);
                 if (found != null) return found;
             }
             return default;
@@ -137,8 +152,7 @@ namespace UnityEngine
             for (var t = transform; t != null; t = t.parentField)
             {
                 if (!t.go.activeInHierarchy) continue;
-                var found = t.go.GetComponent<T>();
-                if (found != null) return found;
+                foreach (var c in t.go.components) if (c is T found) return found;
             }
             return default;
         }

@@ -206,9 +206,13 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static void Label(string text, params GUILayoutOption[] options) { }
+        public static void Label(string text, params GUILayoutOption[] options) => EngineHost.GuiDrawn.Add(text);
 
-        public static bool Button(string text, params GUILayoutOption[] options) => false;
+        public static bool Button(string text, params GUILayoutOption[] options)
+        {
+            EngineHost.GuiDrawn.Add(text);
+            return text == EngineHost.GuiPressed;
+        }
     }
 }
 

@@ -47,22 +47,13 @@ namespace UnityEngine
                 cache[path] = asset;
             }
             if (type.IsInstanceOfType(asset)) return asset;
-            if (asset is GameObject go && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-            {
-                var c = go.GetComponent(type);
-                if (c == null)
-                {
-                    c = go.AddComponent(type);
-                    FillPlaceholders(c, go, 1, path);
-                }
-                return c;
-            }
+            if (asset is GameObject go && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) return go.GetComponent(type);
             return null;
         }
 
         static GameObject Template(string name)
         {
-            var go = new GameObject(name, true);
+            var go = new GameObject(name, true) { placeholder = true };
             go.activeSelfField = false;
             go.ownScene = EngineHost.AssetScene;
             return go;
@@ -76,7 +67,7 @@ namespace UnityEngine
             return art;
         }
 
-        static void FillPlaceholders(object owner, GameObject host, int depth, string path)
+        internal static void FillPlaceholders(object owner, GameObject host, int depth, string path)
         {
             foreach (var f in Serializer.Fields(owner.GetType()))
             {

@@ -127,6 +127,7 @@ namespace UnityEngine
             var ct = clone.transform;
             clone.layer = source.layer;
             clone.tag = source.tag;
+            clone.placeholder = source.placeholder;
             clone.activeSelfField = source.activeSelfField;
             ct.localPosition = st.localPosition;
             ct.localRotation = st.localRotation;

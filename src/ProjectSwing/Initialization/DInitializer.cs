@@ -126,9 +126,7 @@ namespace ProjectSwing.Initialization
         /// </summary>
         private T CreateFromPrefab<T>(string path) where T : Component
         {
-            var instance = Instantiate(Resources.Load<T>(path), transform);
-            instance.gameObject.SetActive(true);
-            return instance;
+            return Instantiate(Resources.Load<T>(path), transform);
         }
 
         private IEnumerator FinishInitialization()

@@ -22,7 +22,7 @@ namespace ProjectSwing.UI
             // Fades the child Image's alpha from 1 to 0 over 0.8 s with quad ease-out, then hides
             // the object again.
             _fadeOutTween = new GraphicAlphaTween()
-                .WithTarget(GetComponentInChildren<Image>())
+                .WithTarget(GetComponentInChildren<Image>(true))
                 .From(1f)
                 .To(0f)
                 .InDuration(0.8f)
