@@ -95,7 +95,7 @@ namespace ProjectSwing.Initialization
             D.gameState = gameObject.AddComponent<GameStateManager>();
             D.timePlayedTracker = gameObject.AddComponent<TimePlayedTracker>();
             D.playerPosTracker = gameObject.AddComponent<PlayerPosTracker>();
-            D.segmentProvider = gameObject.AddComponent<SegmentProvider>();
+            D.segmentProvider = CreateFromPrefab<SegmentProvider>("Prefabs/SegmentProvider");
             D.notificationBar = CreateFromPrefab<NotificationBar>("Prefabs/NotificationBar");
             D.whiteFlash = CreateFromPrefab<WhiteFlash>("Prefabs/WhiteFlash");
 
