@@ -22,10 +22,7 @@ using ProjectSwing.UI.Banners;
 
 namespace ProjectSwing
 {
-    /// <summary>
-    /// The game's services, each the one instance the initializer made. Its static state touches
-    /// no Unity API, since MonoBehaviour constructors read didInit.
-    /// </summary>
+    // The game's services. Its static state touches no Unity API: MonoBehaviour constructors read didInit.
     public static class D
     {
         private static readonly Queue<Action> PendingActions = new Queue<Action>();
@@ -44,9 +41,7 @@ namespace ProjectSwing
             }
         }
 
-        /// <summary>
-        /// Runs every queued action in order, including ones queued while running, in one batch.
-        /// </summary>
+        // Runs every queued action in order, including ones queued while running, in one batch.
         internal static void MarkInitialized()
         {
             didInit = true;

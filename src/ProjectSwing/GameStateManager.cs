@@ -121,11 +121,11 @@ namespace ProjectSwing
         }
 
         // pause on focus change outside the editor
-        private void OnApplicationFocus(bool hasFocus)
+        private void OnApplicationFocus(bool isPaused)
         {
             // The parameter is true when focus is gained, so the game pauses when focus is lost.
             // PauseGame only acts while in the Playing state.
-            if (!hasFocus && !Application.isEditor) PauseGame();
+            if (!isPaused && !Application.isEditor) PauseGame();
         }
         #endregion
     }

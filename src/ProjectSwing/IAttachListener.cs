@@ -1,8 +1,6 @@
 namespace ProjectSwing
 {
-    /// <summary>
-    /// Told by PlayerMain when the rope attaches to a point and when it lets go.
-    /// </summary>
+    // Told by PlayerMain when the rope attaches to a point and when it lets go.
     public interface IAttachListener
     {
         void Attached();

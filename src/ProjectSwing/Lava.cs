@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace ProjectSwing
 {
-	/// <summary>
-	/// Marker component: touching it costs the player a life.
-	/// </summary>
+	// Marker component: touching it costs the player a life.
 	public class Lava : MonoBehaviour { }
 }

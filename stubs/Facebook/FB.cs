@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Security.Cryptography;
 using UnityEngine;
 
@@ -10,48 +9,31 @@ namespace Facebook.Unity
 {
     public delegate void InitDelegate();
 
-    public delegate void HideUnityDelegate(bool isUnityShown);
-
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
     public interface IResult
     {
-        string Error { get; }
-        bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IAccessTokenRefreshResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
-    public class LoginResult : ILoginResult, IAccessTokenRefreshResult
+    internal class LoginResult : ILoginResult, IAccessTokenRefreshResult
     {
-        internal LoginResult(AccessToken token, string error, bool cancelled)
-        {
-            AccessToken = token;
-            Error = error;
-            Cancelled = cancelled;
-        }
-
-        public AccessToken AccessToken { get; }
-        public string Error { get; }
-        public bool Cancelled { get; }
     }
 
     public class AccessToken
     {
-        internal AccessToken(string userId, IEnumerable<string> permissions)
+        internal AccessToken(string userId)
         {
             UserId = userId;
-            Permissions = permissions.ToList();
             TokenString = userId + "|" + Convert.ToHexString(RandomNumberGenerator.GetBytes(24));
-            ExpirationTime = DateTime.Now + FB.StandInTokenLifetime;
+            ExpirationTime = DateTime.Now + TimeSpan.FromDays(60);
         }
 
         public static AccessToken CurrentAccessToken { get; internal set; }
@@ -59,20 +41,18 @@ namespace Facebook.Unity
         public string UserId { get; }
         public string TokenString { get; }
         public DateTime ExpirationTime { get; set; }
-        public IEnumerable<string> Permissions { get; }
     }
 
     public static class FB
     {
-        // Settings of the stand-in: whether the user accepts the login dialog, and how long a new token lasts.
+        // Setting of the stand-in: whether the user accepts the login dialog.
         public static bool StandInAcceptsLogin = true;
-        public static TimeSpan StandInTokenLifetime = TimeSpan.FromDays(60);
 
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete)
         {
             EngineHost.Post(() =>
             {
@@ -87,14 +67,13 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            var granted = (permissions ?? new string[0]).ToList();
             EngineHost.Post(() =>
             {
                 if (StandInAcceptsLogin)
                 {
-                    AccessToken.CurrentAccessToken = new AccessToken(UserId(), granted);
+                    AccessToken.CurrentAccessToken = new AccessToken(UserId());
                 }
-                callback?.Invoke(new LoginResult(AccessToken.CurrentAccessToken, null, !StandInAcceptsLogin));
+                callback?.Invoke(new LoginResult());
             });
         }
 
@@ -126,9 +105,9 @@ namespace Facebook.Unity
                     var old = AccessToken.CurrentAccessToken;
                     if (old != null)
                     {
-                        AccessToken.CurrentAccessToken = new AccessToken(old.UserId, old.Permissions);
+                        AccessToken.CurrentAccessToken = new AccessToken(old.UserId);
                     }
-                    callback?.Invoke(new LoginResult(AccessToken.CurrentAccessToken, old == null ? "Not logged in." : null, false));
+                    callback?.Invoke(new LoginResult());
                 });
             }
         }

@@ -177,8 +177,6 @@ namespace Firebase.Database
             _token = token;
         }
 
-        public bool Exists => _token != null;
-
         public object Value => ToValue(_token);
 
         public string GetRawJsonValue()

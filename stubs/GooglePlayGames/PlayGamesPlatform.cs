@@ -119,7 +119,6 @@ namespace GooglePlayGames
             Load().achievements.TryGetValue(achievementId, out progress);
             return new BasicApi.Achievement
             {
-                Id = achievementId,
                 CurrentSteps = progress == null ? 0 : progress.steps,
                 TotalSteps = Total(achievementId),
                 IsUnlocked = progress != null && progress.unlocked
@@ -286,7 +285,6 @@ namespace GooglePlayGames.BasicApi
 
     public class Achievement
     {
-        public string Id { get; set; }
         public bool IsUnlocked { get; set; }
         public int CurrentSteps { get; set; }
         public int TotalSteps { get; set; }

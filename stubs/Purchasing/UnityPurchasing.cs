@@ -7,9 +7,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult
@@ -20,21 +18,11 @@ namespace UnityEngine.Purchasing
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public interface IPurchasingModule
@@ -62,7 +50,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
     }
@@ -125,7 +112,7 @@ namespace UnityEngine.Purchasing
     {
         internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
 
-        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
+        public static ConfigurationBuilder Instance(IPurchasingModule first)
         {
             return new ConfigurationBuilder();
         }

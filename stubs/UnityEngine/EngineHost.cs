@@ -11,9 +11,8 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        const string DefaultFirstScene = "GameScene";
+        const string FirstScene = "GameScene";
         public static Dictionary<string, Action> SceneContent = new Dictionary<string, Action>();
-        public static string FirstScene = DefaultFirstScene;
         public static bool QuitRequested;
         public static string LastOpenedUrl;
         public static readonly List<string> GuiDrawn = new List<string>();
@@ -22,11 +21,10 @@ namespace UnityEngine
         internal sealed class SceneData
         {
             public string name;
-            public bool loaded = true;
         }
 
         internal static readonly SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad" };
-        internal static readonly SceneData AssetScene = new SceneData { name = "", loaded = false };
+        internal static readonly SceneData AssetScene = new SceneData { name = "" };
         internal static readonly List<SceneData> scenes = new List<SceneData>();
         internal static SceneData activeScene;
         static SceneData creationScene;
@@ -48,26 +46,11 @@ namespace UnityEngine
         {
             if (booted) return;
             booted = true;
-            var methods = new List<KeyValuePair<MethodInfo, RuntimeInitializeLoadType>>();
-            var self = typeof(EngineHost).Assembly;
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                if (asm != self && !asm.GetReferencedAssemblies().Any(a => a.Name == self.GetName().Name)) continue;
-                Type[] types;
-                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                foreach (var t in types)
-                    foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        var attr = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                        if (attr != null && m.GetParameters().Length == 0 && !m.ContainsGenericParameters)
-                            methods.Add(new KeyValuePair<MethodInfo, RuntimeInitializeLoadType>(m, attr.loadType));
-                    }
-            }
-            foreach (var m in methods.Where(m => m.Value != RuntimeInitializeLoadType.AfterSceneLoad)) Invoke(m.Key, null, null);
-            var first = ActiveScene();
-            first.name = FirstScene;
-            BuildContent(first);
-            foreach (var m in methods.Where(m => m.Value == RuntimeInitializeLoadType.AfterSceneLoad)) Invoke(m.Key, null, null);
+            foreach (var t in typeof(EngineHost).Assembly.GetTypes())
+                foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)) && m.GetParameters().Length == 0 && !m.ContainsGenericParameters)
+                        Invoke(m, null, null);
+            BuildContent(ActiveScene());
         }
 
         public static void Step(float dt)
@@ -176,9 +159,7 @@ namespace UnityEngine
         public static bool Click(GameObject target)
         {
             if (target == null || !target.activeInHierarchy) return false;
-            var data = new PointerEventData(EventSystem.current) { pointerPress = target };
-            var p = target.transform.position;
-            data.position = new Vector2(p.x, p.y);
+            var data = new PointerEventData(null) { position = target.transform.position };
             ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             ExecuteHierarchy<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             ExecuteHierarchy<IPointerClickHandler>(target, h => h.OnPointerClick(data));
@@ -220,33 +201,6 @@ namespace UnityEngine
                 if (!mb.destroyed) SendMessage(mb, message, arg);
         }
 
-        public static void Reset()
-        {
-            foreach (var go in objects.ToArray())
-                if (!go.destroyed && go.transform.parentField == null) DestroyNow(go);
-            objects.Clear();
-            behaviours.Clear();
-            coroutines.Clear();
-            pendingDestroys.Clear();
-            pendingLoads.Clear();
-            lock (posted) posted.Clear();
-            scenes.Clear();
-            activeScene = creationScene = null;
-            suppress = 0;
-            SceneContent.Clear();
-            FirstScene = DefaultFirstScene;
-            QuitRequested = false;
-            LastOpenedUrl = null;
-            booted = false;
-            keysHeld.Clear();
-            frameKeys = new HashSet<KeyCode>();
-            prevFrameKeys = new HashSet<KeyCode>();
-            fixedAccumulator = 0f;
-            fixedSteps = 0;
-            Time.ResetClock();
-            Resources.ClearCache();
-        }
-
         // ---- object registry and scenes ----
 
         internal static void Register(GameObject go)
@@ -284,7 +238,6 @@ namespace UnityEngine
                 foreach (var go in objects.ToArray())
                     if (!go.destroyed && go.transform.parentField == null && go.ownScene != DontDestroyScene && go.ownScene != AssetScene)
                         DestroyNow(go);
-                foreach (var s in scenes) s.loaded = false;
                 scenes.Clear();
             }
             var scene = new SceneData { name = name };

@@ -16,8 +16,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
 
         internal GameObject(string name, bool rect)
@@ -44,8 +42,6 @@ namespace UnityEngine
             }
         }
 
-        public SceneManagement.Scene scene => new SceneManagement.Scene(transform.root.go.ownScene);
-
         public void SetActive(bool value)
         {
             if (value == activeSelfField || destroyed) return;
@@ -67,8 +63,7 @@ namespace UnityEngine
                 return transform;
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             if (typeof(UIBehaviour).IsAssignableFrom(type)) EnsureRectTransform();
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
@@ -105,7 +100,7 @@ namespace UnityEngine
         {
             if (!placeholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
             var c = AddComponent(type);
-            Resources.FillPlaceholders(c, this, 1, name);
+            Resources.FillPlaceholders(c, this, 1);
             return c;
         }
 
@@ -164,7 +159,6 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);

@@ -28,20 +28,19 @@ namespace UnityEngine
                     continue;
                 }
                 collider.GetWorldBounds(out Vector2 min, out Vector2 max);
-                if (SegmentHitsBox(start, dir, min, max, out float t, out Vector2 normal) && t < best)
+                if (SegmentHitsBox(start, dir, min, max, out float t) && t < best)
                 {
                     best = t;
-                    hit = new RaycastHit2D(collider, start + dir * t, normal, t * dir.magnitude);
+                    hit = new RaycastHit2D(collider, start + dir * t);
                 }
             }
             return hit;
         }
 
-        private static bool SegmentHitsBox(Vector2 start, Vector2 dir, Vector2 min, Vector2 max, out float tEnter, out Vector2 normal)
+        private static bool SegmentHitsBox(Vector2 start, Vector2 dir, Vector2 min, Vector2 max, out float tEnter)
         {
             tEnter = 0f;
             float tExit = 1f;
-            normal = -dir.normalized;
             for (int axis = 0; axis < 2; axis++)
             {
                 float s = axis == 0 ? start.x : start.y;
@@ -58,18 +57,8 @@ namespace UnityEngine
                 }
                 float t1 = (lo - s) / d;
                 float t2 = (hi - s) / d;
-                float sign = -1f;
-                if (t1 > t2)
-                {
-                    (t1, t2) = (t2, t1);
-                    sign = 1f;
-                }
-                if (t1 > tEnter)
-                {
-                    tEnter = t1;
-                    normal = axis == 0 ? new Vector2(sign, 0f) : new Vector2(0f, sign);
-                }
-                tExit = Math.Min(tExit, t2);
+                tEnter = Math.Max(tEnter, Math.Min(t1, t2));
+                tExit = Math.Min(tExit, Math.Max(t1, t2));
                 if (tEnter > tExit)
                 {
                     return false;
@@ -81,20 +70,14 @@ namespace UnityEngine
 
     public struct RaycastHit2D
     {
-        public RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance)
+        public RaycastHit2D(Collider2D collider, Vector2 point)
         {
             this.collider = collider;
             this.point = point;
-            this.normal = normal;
-            this.distance = distance;
         }
 
         public Collider2D collider { get; }
         public Vector2 point { get; }
-        public Vector2 normal { get; }
-        public float distance { get; }
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public class Rigidbody2D : Component
@@ -112,7 +95,6 @@ namespace UnityEngine
 
         public float rotation
         {
-            get => transform.rotation.eulerAngles.z;
             set => transform.rotation = Quaternion.Euler(0f, 0f, value);
         }
 
@@ -135,8 +117,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
-
         internal virtual void GetWorldBounds(out Vector2 min, out Vector2 max) => BoundsOf(new Vector2[0], out min, out max);
 
         internal void BoundsOf(Vector2[] localPoints, out Vector2 min, out Vector2 max)
@@ -145,26 +125,22 @@ namespace UnityEngine
             max = new Vector2(float.MinValue, float.MinValue);
             foreach (var p in localPoints)
             {
-                Vector2 w = transform.TransformPoint(p + offset);
+                Vector2 w = transform.TransformPoint(p);
                 min = new Vector2(Math.Min(min.x, w.x), Math.Min(min.y, w.y));
                 max = new Vector2(Math.Max(max.x, w.x), Math.Max(max.y, w.y));
             }
             if (localPoints.Length == 0)
             {
-                min = max = transform.TransformPoint(offset);
+                min = max = transform.position;
             }
         }
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = new Vector2(1f, 1f);
-
         internal override void GetWorldBounds(out Vector2 min, out Vector2 max)
         {
-            float hx = size.x / 2f;
-            float hy = size.y / 2f;
-            BoundsOf(new[] { new Vector2(-hx, -hy), new Vector2(hx, -hy), new Vector2(hx, hy), new Vector2(-hx, hy) }, out min, out max);
+            BoundsOf(new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) }, out min, out max);
         }
     }
 
@@ -174,7 +150,7 @@ namespace UnityEngine
 
         internal override void GetWorldBounds(out Vector2 min, out Vector2 max)
         {
-            Vector2 centre = transform.TransformPoint(offset);
+            Vector2 centre = transform.position;
             Vector3 scale = transform.lossyScale;
             float r = radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
             min = centre - new Vector2(r, r);
@@ -185,14 +161,6 @@ namespace UnityEngine
     public class PolygonCollider2D : Collider2D
     {
         private Vector2[][] _paths = { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
-
-        public Vector2[] points
-        {
-            get => GetPath(0);
-            set => SetPath(0, value);
-        }
-
-        public Vector2[] GetPath(int index) => (Vector2[])_paths[index].Clone();
 
         public void SetPath(int index, Vector2[] points)
         {
@@ -230,7 +198,6 @@ namespace UnityEngine
     public class AnchoredJoint2D : Joint2D
     {
         public Vector2 anchor { get; set; }
-        public Vector2 connectedAnchor { get; set; }
     }
 
     public class HingeJoint2D : AnchoredJoint2D
@@ -251,8 +218,6 @@ namespace UnityEngine
 
     public class Collision2D
     {
-        public Collision2D() { }
-
         public Collision2D(Collider2D collider, Vector2 relativeVelocity, params ContactPoint2D[] contacts)
         {
             this.collider = collider;

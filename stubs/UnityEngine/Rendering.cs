@@ -21,7 +21,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         private static readonly Dictionary<string, int> Ids = new Dictionary<string, int>();
-        private static readonly Dictionary<int, Color> GlobalColors = new Dictionary<int, Color>();
 
         public static int PropertyToID(string name)
         {
@@ -38,7 +37,6 @@ namespace UnityEngine
 
         public static void SetGlobalColor(int nameID, Color value)
         {
-            GlobalColors[nameID] = value;
         }
     }
 
@@ -129,20 +127,11 @@ namespace UnityEngine
     {
         private float _duration = 5f;
 
-        public bool isPlaying { get; private set; }
         public MainModule main => new MainModule(this);
 
-        public void Play() => Play(true);
-        public void Play(bool withChildren) => SetPlaying(true, withChildren);
-        public void Stop() => SetPlaying(false, true);
-
-        private void SetPlaying(bool playing, bool withChildren)
-        {
-            foreach (var system in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
-            {
-                system.isPlaying = playing;
-            }
-        }
+        public void Play() { }
+        public void Play(bool withChildren) { }
+        public void Stop() { }
 
         public struct MainModule
         {
@@ -197,18 +186,13 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-    }
-
-    public class GUILayoutOption
-    {
     }
 
     public static class GUILayout
     {
-        public static void Label(string text, params GUILayoutOption[] options) => EngineHost.GuiDrawn.Add(text);
+        public static void Label(string text) => EngineHost.GuiDrawn.Add(text);
 
-        public static bool Button(string text, params GUILayoutOption[] options)
+        public static bool Button(string text)
         {
             EngineHost.GuiDrawn.Add(text);
             return text == EngineHost.GuiPressed;
@@ -217,9 +201,5 @@ namespace UnityEngine
 }
 
 namespace UnityEngine.Assertions
-{
-}
-
-namespace UnityEngine.SocialPlatforms
 {
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-        internal static void ClearCache() => cache.Clear();
-
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
@@ -29,7 +27,7 @@ namespace UnityEngine
                 so.name = shortName;
                 if (File.Exists(baseName + ".json")) JsonConvert.PopulateObject(File.ReadAllText(baseName + ".json"), so, JsonSettings);
                 else Debug.LogWarning("Resources.Load: no asset at '" + path + "'; a blank placeholder stands in");
-                FillPlaceholders(so, null, 1, path);
+                FillPlaceholders(so, null, 1);
                 return cache[path] = so;
             }
             if (type == typeof(Object) || typeof(TextAsset).IsAssignableFrom(type))
@@ -73,7 +71,7 @@ namespace UnityEngine
             return art;
         }
 
-        internal static void FillPlaceholders(object owner, GameObject host, int depth, string path)
+        internal static void FillPlaceholders(object owner, GameObject host, int depth)
         {
             foreach (var f in Serializer.Fields(owner.GetType()))
             {
@@ -93,7 +91,7 @@ namespace UnityEngine
                     else
                     {
                         var c = holder.AddComponent(ft);
-                        if (depth < 3) FillPlaceholders(c, holder, depth + 1, path);
+                        if (depth < 3) FillPlaceholders(c, holder, depth + 1);
                         value = c;
                     }
                 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Time, Input, KeyCode, Screen, Random, Application, PlayerPrefs, Debug, attributes.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -19,30 +18,17 @@ namespace UnityEngine
         public static float unscaledTime => unscaledTimeValue;
         public static float realtimeSinceStartup => unscaledTimeValue;
         public static int frameCount { get; internal set; }
-
-        internal static void ResetClock()
-        {
-            timeValue = unscaledTimeValue = unscaledDeltaTimeValue = 0f;
-            timeScale = 1f;
-            fixedDeltaTime = 0.02f;
-            frameCount = 0;
-            inFixedStep = false;
-        }
     }
 
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => EngineHost.frameKeys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => EngineHost.frameKeys.Contains(key) && !EngineHost.prevFrameKeys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !EngineHost.frameKeys.Contains(key) && EngineHost.prevFrameKeys.Contains(key);
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        Escape = 27, Space = 32, D = 100, R = 114, S = 115, W = 119, UpArrow = 273, DownArrow
     }
 
     public static class Screen
@@ -55,8 +41,6 @@ namespace UnityEngine
     {
         static uint state = 0x2545F491u;
 
-        public static void InitState(int seed) => state = (uint)seed == 0u ? 0x2545F491u : (uint)seed;
-
         static uint Next()
         {
             state ^= state << 13;
@@ -65,6 +49,7 @@ namespace UnityEngine
             return state;
         }
 
+        public static void InitState(int seed) => state = (uint)seed == 0 ? 0x2545F491u : (uint)seed;
         public static float value => Next() / (float)uint.MaxValue;
         public static float Range(float min, float max) => min + (max - min) * value;
         public static int Range(int min, int max) => max <= min ? min : min + (int)(Next() % (uint)(max - min));
@@ -79,8 +64,8 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -174,14 +159,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") =>
             Prefs[key] is JValue v && v.Type == JTokenType.String ? (string)v : defaultValue;
 
-        public static bool HasKey(string key) => Prefs[key] != null;
-
-        public static void DeleteKey(string key)
-        {
-            Prefs.Remove(key);
-            Save();
-        }
-
         public static void Save() => File.WriteAllText(FilePath, Prefs.ToString(Formatting.Indented));
     }
 
@@ -202,18 +179,15 @@ namespace UnityEngine
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogException(Exception exception) => Write("Exception: ", exception);
-        public static void LogException(Exception exception, Object context) => Write("Exception: ", exception);
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
-    public enum RuntimeInitializeLoadType { AfterSceneLoad = 0, BeforeSceneLoad = 1, AfterAssembliesLoaded = 2, BeforeSplashScreen = 3, SubsystemRegistration = 4 }
+    public enum RuntimeInitializeLoadType { BeforeSceneLoad = 1 }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
-        public RuntimeInitializeOnLoadMethodAttribute() : this(RuntimeInitializeLoadType.AfterSceneLoad) { }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
-        public RuntimeInitializeLoadType loadType { get; set; }
+        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -222,13 +196,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
-    public abstract class PropertyAttribute : Attribute { }
-
     [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : PropertyAttribute
+    public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+        public TooltipAttribute(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -238,16 +209,12 @@ namespace UnityEngine
     public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }

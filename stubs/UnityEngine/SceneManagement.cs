@@ -11,13 +11,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(EngineHost.SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public bool isLoaded => data != null && data.loaded;
-        public bool IsValid() => data != null && data != EngineHost.AssetScene;
         public GameObject[] GetRootGameObjects() => data == null ? new GameObject[0] : EngineHost.Roots(data).ToArray();
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
-        public override bool Equals(object other) => other is Scene s && s.data == data;
-        public override int GetHashCode() => data?.GetHashCode() ?? 0;
     }
 
     public static class SceneManager

@@ -40,7 +40,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentField == null ? ls : Mul(parentField.lossyScale, ls);
         public Vector3 right => rotation * new Vector3(1f, 0f, 0f);
         public Vector3 up => rotation * new Vector3(0f, 1f, 0f);
-        public Vector3 forward => rotation * new Vector3(0f, 0f, 1f);
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -54,7 +53,6 @@ namespace UnityEngine
             return Div(Inverse(lr) * (p - lp), ls);
         }
 
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(new Vector3(0f, 0f, 0f));
         public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(new Vector3(0f, 0f, 0f));
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => lr = lr * Quaternion.Euler(xAngle, yAngle, zAngle);

@@ -6,6 +6,8 @@ using Beldaria.Audio;
 using Beldaria.Files;
 using MyNamespace;
 using ProjectSwing.GameEvents;
+using ProjectSwing.Gifts.Backend;
+using ProjectSwing.Gifts.UI;
 using ProjectSwing.Player;
 using ProjectSwing.SceneSwitching;
 using ProjectSwing.Settings;
@@ -202,6 +204,7 @@ namespace ProjectSwing.Tests
             Assert.True(pause.activeSelf);
             Assert.False(overlay.activeSelf || countdown.activeSelf);
             EngineHost.Click(pauseButton);
+            EngineHost.SetFocus(false);
             Assert.Equal(NotStarted, D.gameState.currentState);
             EngineHost.PressKey(KeyCode.Space, Game.Frame);
             D.gameState.UnpauseGame();
@@ -241,15 +244,25 @@ namespace ProjectSwing.Tests
             With<SettingsMenu>(settings, "_exitButtons", new Button[0]);
             var shop = Node("Shop", root.transform, true, typeof(CanvasGroup));
             With<CharacterShop>(shop, "_backButtons", new Button[0]);
+            // The gift window with no gift to spawn: its back button shows at once.
+            var gift = Node("GiftWindow", root.transform, true, typeof(CanvasGroup), typeof(BoxOpeningWindow));
+            var twice = Node("DoubleGiftButton", gift.transform, true);
+            With<GiftWindow>(gift, "_backButton", ButtonNode("GiftBack", gift.transform), "_playButton", ButtonNode("GiftPlay", gift.transform),
+                "_tapToOpen", Node("TapToOpen", gift.transform, true, typeof(Image)).GetComponent<Image>(),
+                "_doubleGiftButton", With<DoubleGiftButton>(twice, "_button", ButtonNode("Watch", twice.transform)));
+            var gifts = D.saveState.ownedGifts;
+            D.saveState.ownedGifts = new Dictionary<GiftType, int>();
+            _undo.Add(() => D.saveState.ownedGifts = gifts);
             var quit = Node("QuitDialog", root.transform, true, typeof(CanvasGroup));
             Button exit = ButtonNode("Exit", quit.transform), quitGame = ButtonNode("Quit", quit.transform), stay = ButtonNode("Stay", quit.transform);
             With<QuitGameDialog>(quit, "_exitButton", exit, "_quitButton", quitGame, "_stayButton", stay,
-                "_ignoreBackIfTheseAreActive", new[] { settings, shop });
+                "_ignoreBackIfTheseAreActive", new[] { settings, shop, gift });
             root.SetActive(true);
             _undo.Add(() => EngineHost.QuitRequested = false);
 
             EngineHost.PressKey(KeyCode.Space, Game.Frame);
-            foreach (var (panel, open) in new[] { (settings, (Action)D.gameEvents.InvokeOpenedSettings), (shop, D.gameEvents.InvokeOpenedShop) })
+            foreach (var (panel, open) in new[] { (settings, (Action)D.gameEvents.InvokeOpenedSettings), (shop, D.gameEvents.InvokeOpenedShop),
+                (gift, () => D.gameEvents.InvokeOpenedGiftWindow(GiftType.Basic)) })
             {
                 open();
                 Game.Run(0.6f);

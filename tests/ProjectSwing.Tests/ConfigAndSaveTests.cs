@@ -159,7 +159,9 @@ namespace ProjectSwing.Tests
                     "{\"gameSettings\":{\"secondsPlayedBeforeAds\":1,\"secondsBetweenAds\":1,\"secondsSinceStartupBeforeAds\":1,\"secondsBetweenOptInGifts\":1}}");
                 Assert.Contains("invalid JSON", Logged(() => local = new LocalGameConfigProvider()));
                 Assert.Equal(fallback, ConfigOf(local).gameSettings.secondsBetweenAds);
-                Assert.Throws<JsonSerializationException>(() => JsonConvert.DeserializeObject<GameConfigModel>("{\"shop\":{\"characters\":{},\"spaceships\":{}}}"));
+                new ChecksumFile(LocalConfigCopy, "GAME_CONFIG_CHECKSUM_SECRET_PLACEHOLDER").WriteAllText("{\"shop\":{\"characters\":{},\"spaceships\":{}}}");
+                Assert.Contains("invalid JSON", Logged(() => local = new LocalGameConfigProvider()));
+                Assert.Equal(fallback, ConfigOf(local).gameSettings.secondsBetweenAds);
             }
             finally
             {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Beldaria.Utility;
 using Facebook.Unity;
 using Firebase;
@@ -219,11 +220,28 @@ namespace ProjectSwing.Tests
             }
         }
 
+        static void SetField(object o, string name, object value) =>
+            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+
+        // D's config chain as it stood before Firebase came up (local best, nothing read), then Firebase comes up.
+        static void Reconnect(IGameConfigProvider remote)
+        {
+            SetField(remote, "_cachedConfig", null);
+            SetField(D.gameConfigProvider, "_bestProviderSoFar", D.config.gameConfigProviders.Last());
+            D.firebaseWrapper._initialized.value = false;
+            D.firebaseWrapper._initialized.value = true;
+        }
+
+        static int Price(string id) => D.shop.GetProductFromId(id).model.price;
+
         [Fact]
         public void RemoteConfig_DatabaseConfigWinsAndIsSavedLocally_ConfigWithoutShopIsRefused()
         {
             Boot();
             Assert.IsType<Configuration.ReleaseConfig>(D.config);
+            var remote = Assert.IsType<FirebaseGameConfigProvider>(D.config.gameConfigProviders[0]);
+            var chain = D.gameConfigProvider;
+            var (active, best) = (chain.configObservable.value, Field(chain, "_bestProviderSoFar"));
             string before = File.Exists(LocalConfigFile) ? File.ReadAllText(LocalConfigFile) : null;
             var text = File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "fallbackGameConfig.json"));
             var config = JObject.Parse(text.Substring(0, text.LastIndexOf('}') + 1));
@@ -231,9 +249,11 @@ namespace ProjectSwing.Tests
             try
             {
                 Write(config.ToString(), "config");
-                var provider = new GameConfigProvider();
-                Assert.True(RunUntil(() => provider.configObservable.value != null));
-                Assert.Equal(4321, provider.configObservable.value.shop.characters["character02"].price);
+                Reconnect(remote);
+                Assert.True(RunUntil(() => chain.configObservable.value != active));
+                var used = chain.configObservable.value;
+                Assert.Equal(4321, used.shop.characters["character02"].price);
+                Assert.Equal(4321, Price("character02"));
                 Assert.True(RunUntil(() => File.Exists(LocalConfigFile) && File.ReadAllText(LocalConfigFile) != before));
                 GameConfigModel local = null;
                 new LocalGameConfigProvider().GetConfig(c => local = c);
@@ -242,18 +262,54 @@ namespace ProjectSwing.Tests
                 config.Remove("shop");
                 Write(config.ToString(), "config");
                 string saved = File.ReadAllText(LocalConfigFile);
+                Reconnect(remote);
                 GameConfigModel refused = null;
-                new FirebaseGameConfigProvider().GetConfig(c => refused = c);
+                remote.GetConfig(c => refused = c);
                 Run(12);
                 Assert.Null(refused);
+                Assert.Same(used, chain.configObservable.value);
+                Assert.Equal(4321, Price("character02"));
                 Assert.Equal(saved, File.ReadAllText(LocalConfigFile));
             }
             finally
             {
                 Write(null, "config");
+                SetField(remote, "_cachedConfig", null);
+                SetField(chain, "_bestProviderSoFar", best);
+                ((Beldaria.Web.Observables.Observable<GameConfigModel>)Field(chain, "_config")).value = active;
                 if (before == null) File.Delete(LocalConfigFile);
                 else File.WriteAllText(LocalConfigFile, before);
             }
+        }
+
+        [Fact]
+        public void TaskTimeout_AnUnfinishedTaskIsLoggedAndCalledBackOnTheMainThreadAfterTenRealSeconds()
+        {
+            Boot();
+            var check = typeof(FirebaseWrapper).GetMethod("CheckForTaskTimeout", BindingFlags.NonPublic | BindingFlags.Instance);
+            int main = Thread.CurrentThread.ManagedThreadId;
+            var calls = new List<string>();
+            Action Callback(string name) => () => calls.Add(name + (Thread.CurrentThread.ManagedThreadId == main ? " on main" : " elsewhere"));
+            var (console, log) = (Console.Out, new StringWriter());
+            Console.SetOut(log);
+            try
+            {
+                Task.Run(() =>
+                {
+                    check.Invoke(D.firebaseWrapper, new object[] { new TaskCompletionSource<bool>().Task, "pending timed out", Callback("pending") });
+                    check.Invoke(D.firebaseWrapper, new object[] { Task.CompletedTask, "done timed out", Callback("done") });
+                }).Wait();
+                Game.Run(9.8f);
+                Assert.Empty(calls);
+                Game.Run(0.4f);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(new[] { "pending on main" }, calls);
+            Assert.Contains("pending timed out", log.ToString());
+            Assert.DoesNotContain("done timed out", log.ToString());
         }
 
         [Fact]

@@ -151,6 +151,12 @@ namespace ProjectSwing.Tests
             }
         }
 
+        static ShopScreen Equipped(string character)
+        {
+            D.saveState.usedCharacterId = character;
+            return new ShopScreen();
+        }
+
         static ICosmeticProduct Product(string id) => (ICosmeticProduct)D.shop.GetProductFromId(id);
 
         [Fact]
@@ -160,14 +166,15 @@ namespace ProjectSwing.Tests
             var ship10 = Product("ship10");
             Assert.Equal(ItemStatus.Secret, ship10.model.status);
             var renderer = ship10.information.prefab.AddComponent<SpriteRenderer>();
-            using (new SaveScope())
-            using (var shop = new ShopScreen())
+            using (new SaveScope("character02"))
+            using (var shop = Equipped("character02"))
             {
                 try
                 {
-                    Assert.Equal("character01", shop.characters.currentProduct.id);
+                    Assert.Equal("character02", shop.characters.currentProduct.id);
+                    Assert.Equal("character02", D.saveState.usedCharacterId);
                     Assert.Equal("ship01", shop.ships.currentProduct.id);
-                    Assert.Equal(Product("character01").information.description + "\n" + Product("ship01").information.description, shop.description.text);
+                    Assert.Equal(Product("character02").information.description + "\n" + Product("ship01").information.description, shop.description.text);
                     var config = D.gameConfigProvider.configObservable.value.shop.spaceships.Keys;
                     Assert.Equal(config, D.shop.spaceshipProducts.Select(p => p.id));
                     shop.Tap(shop.ships, -1);
@@ -180,7 +187,7 @@ namespace ProjectSwing.Tests
                     }
                     Assert.Equal(config.Take(10), seen);
                     Assert.Equal("ship10", seen.Last());
-                    Assert.Equal(Product("character01").information.description + "\n???", shop.description.text);
+                    Assert.Equal(Product("character02").information.description + "\n???", shop.description.text);
                     var shown = shop.shipPreview.GetComponentsInChildren<SpriteRenderer>();
                     Assert.Single(shown);
                     Assert.Same(Resources.Load<Material>("Materials/spriteSecret"), shown[0].material);

@@ -10,7 +10,9 @@ using System.Threading.Tasks;
 using Beldaria.Audio;
 using ProjectSwing.Initialization;
 using ProjectSwing.Platforms;
+using ProjectSwing.GameEvents;
 using ProjectSwing.Player;
+using ProjectSwing.Segments;
 using ProjectSwing.Settings;
 using ProjectSwing.TimeScaleManagement;
 using UnityEngine;
@@ -24,6 +26,9 @@ namespace ProjectSwing.Tests
     {
         static object[] Services() =>
             typeof(D).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.PropertyType != typeof(bool)).Select(p => p.GetValue(null)).ToArray();
+
+        static Delegate[] Handlers(object owner, string e) =>
+            ((Delegate)owner.GetType().GetField(e, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner))?.GetInvocationList() ?? new Delegate[0];
 
         static int AnalyticsLines(string name)
         {
@@ -48,7 +53,23 @@ namespace ProjectSwing.Tests
             var services = Services();
             Assert.All(services, Assert.NotNull);
             Assert.Equal(LocalSettings.batterySavingEnabled ? 30 : 60, Application.targetFrameRate);
-            Assert.Equal(LocalSettings.musicMuted, AudioPlayer.musicMuted);
+            var (music, sfx, battery) = (LocalSettings.musicMuted, LocalSettings.sfxMuted, LocalSettings.batterySavingEnabled);
+            var apply = typeof(DInitializer).GetMethod("ApplyLocalSettings", BindingFlags.NonPublic | BindingFlags.Static);
+            try
+            {
+                (LocalSettings.musicMuted, LocalSettings.sfxMuted, LocalSettings.batterySavingEnabled) = (true, false, !battery);
+                apply.Invoke(null, null);
+                Assert.True(AudioPlayer.musicMuted && !AudioPlayer.sfxMuted);
+                Assert.Equal(battery ? 60 : 30, Application.targetFrameRate);
+                (LocalSettings.musicMuted, LocalSettings.sfxMuted) = (false, true);
+                apply.Invoke(null, null);
+                Assert.True(!AudioPlayer.musicMuted && AudioPlayer.sfxMuted);
+            }
+            finally
+            {
+                (LocalSettings.musicMuted, LocalSettings.sfxMuted, LocalSettings.batterySavingEnabled) = (music, sfx, battery);
+                apply.Invoke(null, null);
+            }
             for (int i = 0; i < 300 && !D.firebaseWrapper.initializedObservable.value; i++) Game.Step();
 
             SceneManager.LoadScene(SceneManager.GetActiveScene().name);
@@ -56,6 +77,8 @@ namespace ProjectSwing.Tests
 
             Assert.Equal(services, Services());
             Assert.Single(UnityEngine.Object.FindObjectsOfType<DInitializer>());
+            Assert.Equal(1, Handlers(D.gameEvents, "segmentSpawned").Count(h => h.Method.DeclaringType == typeof(SpikeRemover)));
+            Assert.Equal(1, Handlers(D.facebookLoginService, "loginStatusChanged").Count(h => h.Target is SecretProductUnlocker));
             var paused = AnalyticsLines("flow_game_paused");
             D.gameEvents.InvokeGamePaused();
             Assert.Equal(paused + 1, AnalyticsLines("flow_game_paused"));

@@ -3,10 +3,7 @@ using UnityEngine;
 
 namespace Beldaria.Audio
 {
-    /// <summary>
-    /// Plays clips on a pool of sources kept across scenes. A source is reused once it has stopped, unless an owner
-    /// has locked it. The mutes apply at once to everything playing.
-    /// </summary>
+    // Plays clips on a pool of sources kept across scenes; a stopped source is reused unless its owner locked it.
     public static class AudioPlayer
     {
         private static readonly List<AudioSourceWrapper> Wrappers = new List<AudioSourceWrapper>();
@@ -28,13 +25,9 @@ namespace Beldaria.Audio
             ApplyVolumes();
         }
 
-        public static AudioSourceWrapper Play(ClipConfiguration configuration, Transform at = null)
+        public static AudioSourceWrapper Play(ClipConfiguration configuration)
         {
             var source = TakeFreeSource();
-            if (at != null)
-            {
-                source.transform.position = at.position;
-            }
             source.clip = configuration.clip;
             source.loop = configuration.loop;
             var wrapper = new AudioSourceWrapper(source, configuration);
@@ -44,13 +37,11 @@ namespace Beldaria.Audio
             return wrapper;
         }
 
-        /// <summary>Keeps the wrapper's source from being reused while owner holds it (or until owner is destroyed).</summary>
         public static void LockAudioSource(AudioSourceWrapper wrapper, GameObject owner)
         {
             Owners[wrapper] = owner;
         }
 
-        /// <summary>Only the owner that locked the source releases it.</summary>
         public static void UnlockAudioSource(AudioSourceWrapper wrapper, GameObject owner)
         {
             GameObject lockedBy;

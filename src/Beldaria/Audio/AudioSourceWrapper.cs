@@ -2,9 +2,7 @@ using UnityEngine;
 
 namespace Beldaria.Audio
 {
-    /// <summary>
-    /// One playing of a clip. Once the player hands its source to another clip, this wrapper no longer touches it.
-    /// </summary>
+    // One playing of a clip. Once the player hands its source to another clip, this wrapper no longer touches it.
     public class AudioSourceWrapper
     {
         public readonly ClipConfiguration configuration;
@@ -22,7 +20,7 @@ namespace Beldaria.Audio
 
         public bool isPlaying => source != null && source.isPlaying;
 
-        /// <summary>0..1, multiplied by the mute of the clip's kind.</summary>
+        // 0..1, multiplied by the mute of the clip's kind.
         public float volume
         {
             get { return _volume; }

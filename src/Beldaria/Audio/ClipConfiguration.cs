@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Beldaria.Audio
 {
-    /// <summary>A clip with how it plays: looping or once, and whether the music or the sound effects mute applies.</summary>
+    // A clip with how it plays: looping or once, and whether the music or the sound effects mute applies.
     [Serializable]
     public class ClipConfiguration
     {
@@ -22,10 +22,9 @@ namespace Beldaria.Audio
             this.isMusic = isMusic;
         }
 
-        /// <summary>Plays the clip on a free source, placed at the given transform's position if there is one.</summary>
         public AudioSourceWrapper Play(Transform at = null)
         {
-            return AudioPlayer.Play(this, at);
+            return AudioPlayer.Play(this);
         }
     }
 }

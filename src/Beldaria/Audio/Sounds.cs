@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Beldaria.Audio
 {
-    /// <summary>The game's clips, loaded from Resources/Sounds/ by name.</summary>
+    // The game's clips, loaded from Resources/Sounds/ by name.
     public static class Sounds
     {
         public static readonly ClipConfiguration BrowseChar = Sfx(nameof(BrowseChar));

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Beldaria.Logging
 {
-    /// <summary>The log channels; logConfig.json switches each on or off by name.</summary>
+    // The log channels; logConfig.json switches each on or off by name.
     public enum Tag
     {
         Info,
@@ -12,7 +12,7 @@ namespace Beldaria.Logging
         Only
     }
 
-    /// <summary>A struct, so options for a tag without an entry still come out as a value.</summary>
+    // A struct, so options for a tag without an entry still come out as a value.
     public struct TagOptions
     {
         public enum Severity

@@ -172,9 +172,7 @@ namespace Beldaria.Tweening
         protected abstract void Update(TTarget target, TValue start, TValue end, float t);
     }
 
-    /// <summary>
-    /// Gives the builder methods the concrete tween type, so a chain can be kept in a variable of that type.
-    /// </summary>
+    // Builder methods typed as the concrete tween, so a chain can be kept in a variable of that type.
     public abstract class BaseTween<TSelf, TTarget, TValue> : BaseTween<TTarget, TValue>
         where TSelf : BaseTween<TSelf, TTarget, TValue>
     {

@@ -2,10 +2,7 @@ using UnityEngine;
 
 namespace Beldaria.Utility
 {
-    /// <summary>
-    /// Standard easing curves, shaped like Mathf.LerpUnclamped: start + (end - start) * f(t), where f(0) = 0 and
-    /// f(1) = 1 exactly. t is not clamped.
-    /// </summary>
+    // Easing curves shaped like Mathf.LerpUnclamped; f(0) = 0 and f(1) = 1 exactly, t is not clamped.
     public static class Easing
     {
         public delegate float EasingMethod(float start, float end, float t);
@@ -34,7 +31,7 @@ namespace Beldaria.Utility
         public static float EaseOutBack(float start, float end, float t) =>
             Ease(start, end, t, 1f + BackC3 * Mathf.Pow(t - 1f, 3f) + BackC1 * Mathf.Pow(t - 1f, 2f));
 
-        /// <summary>The time-reversed curve: run from end to start, it retraces the original motion.</summary>
+        // The time-reversed curve: run from end to start, it retraces the original motion.
         public static EasingMethod Inverse(EasingMethod method)
         {
             return (start, end, t) => method(end, start, 1f - t);
@@ -72,7 +69,7 @@ namespace Beldaria.Utility
 
         public static class EasingMethodExtensions
         {
-            /// <summary>A designer-authored curve as an easing: the curve's value at t is the lerp factor.</summary>
+            // A designer-authored curve as an easing: the curve's value at t is the lerp factor.
             public static EasingMethod FromAnimationCurve(AnimationCurve curve)
             {
                 return (start, end, t) => Mathf.LerpUnclamped(start, end, curve.Evaluate(t));

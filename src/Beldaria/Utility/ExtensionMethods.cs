@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Beldaria.Utility
 {
-    /// <summary>Invokes a delegate only when it has subscribers.</summary>
+    // Invokes a delegate only when it has subscribers.
     public static class ActionExtensions
     {
         public static void SafeInvoke(this Action action)
@@ -43,7 +43,7 @@ namespace Beldaria.Utility
 
     public static class CollectionExtensionMethods
     {
-        /// <summary>The value for key, or the type's default when the key is missing.</summary>
+        // The value for key, or the type's default when the key is missing.
         public static TValue GetIfExists<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key)
         {
             TValue value;
@@ -60,7 +60,7 @@ namespace Beldaria.Utility
             return list[UnityEngine.Random.Range(0, list.Count)];
         }
 
-        /// <summary>A readable list, e.g. [users, abc].</summary>
+        // A readable list, e.g. [users, abc].
         public static string PrettyPrint<T>(this IEnumerable<T> items)
         {
             return "[" + string.Join(", ", items) + "]";
@@ -119,7 +119,7 @@ namespace Beldaria.Utility
 
         public static void SetPosZ(this Transform transform, float z)
         {
-            transform.position = transform.position.SetZ(z);
+            transform.position = new Vector3(transform.position.x, transform.position.y, z);
         }
 
         public static void SetPosXY(this Transform transform, Vector2 xy)
@@ -154,7 +154,7 @@ namespace Beldaria.Utility
 
         public static void SetAnchoredPosX(this RectTransform transform, float x)
         {
-            transform.anchoredPosition = transform.anchoredPosition.SetX(x);
+            transform.anchoredPosition = new Vector2(x, transform.anchoredPosition.y);
         }
 
         public static void SetAnchoredPosY(this RectTransform transform, float y)
@@ -172,22 +172,12 @@ namespace Beldaria.Utility
             return new Vector3(vector.x, y, vector.z);
         }
 
-        public static Vector3 SetZ(this Vector3 vector, float z)
-        {
-            return new Vector3(vector.x, vector.y, z);
-        }
-
-        public static Vector2 SetX(this Vector2 vector, float x)
-        {
-            return new Vector2(x, vector.y);
-        }
-
         public static Vector2 SetY(this Vector2 vector, float y)
         {
             return new Vector2(vector.x, y);
         }
 
-        /// <summary>1 for zero and positive values, -1 for negative ones (as Mathf.Sign).</summary>
+        // 1 for zero and positive values, -1 for negative ones (as Mathf.Sign).
         public static float Sign(this float value)
         {
             return value >= 0f ? 1f : -1f;

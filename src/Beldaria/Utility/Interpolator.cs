@@ -4,19 +4,16 @@ using UnityEngine;
 
 namespace Beldaria.Utility
 {
-    /// <summary>
-    /// Feeds easingMethod(start, end, progress) to an update action, with progress going 0 to 1 over duration
-    /// seconds. Run it as a coroutine with Interpolate(), or move it by hand with Step().
-    /// </summary>
+    // Feeds easingMethod(start, end, progress) to an update action as progress goes 0 to 1 over duration seconds.
     public class Interpolator
     {
-        /// <summary>The most a capped run moves forward in one frame.</summary>
+        // The most a capped run moves forward in one frame.
         public const float MaxDeltaTime = 1f / 6f;
 
         public float start = 0f;
         public float end = 1f;
         public float duration = 1f;
-        public Easing.EasingMethod easingMethod = Mathf.LerpUnclamped;
+        public Easing.EasingMethod easingMethod = (start, end, t) => t >= 1f ? end : Mathf.LerpUnclamped(start, end, t);
         public bool useTimeScale;
         public bool capDeltaTime;
         public PlayMode playMode = PlayMode.Once;
@@ -31,10 +28,7 @@ namespace Beldaria.Utility
             _update = update;
         }
 
-        /// <summary>
-        /// Each enumeration is a new run from the start. The last value of a run is exactly easingMethod at
-        /// t = 1 (end, or start again after a ping-pong); PingPong never finishes.
-        /// </summary>
+        // Each enumeration is a new run from the start; PingPong never finishes.
         public IEnumerator Interpolate()
         {
             _speed = 1f;
@@ -53,7 +47,7 @@ namespace Beldaria.Utility
             finishedAction.SafeInvoke();
         }
 
-        /// <summary>Moves the progress by deltaTime (may be negative), kept within 0..1, without a running coroutine.</summary>
+        // Moves the progress by deltaTime (may be negative), kept within 0..1, without a running coroutine.
         public void Step(float deltaTime)
         {
             var previous = _stepProgress;
@@ -65,13 +59,13 @@ namespace Beldaria.Utility
             }
         }
 
-        /// <summary>Multiplies the rate of the run in progress; a new run starts at normal speed.</summary>
+        // Multiplies the rate of the run in progress; a new run starts at normal speed.
         public void Speedup(float multiplier)
         {
             _speed *= multiplier;
         }
 
-        /// <summary>A copy of the settings, including finishedAction, for another update action.</summary>
+        // A copy of the settings, including finishedAction, for another update action.
         public Interpolator Clone(Action<float> update)
         {
             return new Interpolator(update)

@@ -12,7 +12,7 @@ namespace Beldaria.Utility
             return Enum.GetValues(typeof(T)).Cast<T>();
         }
 
-        /// <summary>Safe off the main thread, unlike Application.isEditor: decided when compiling.</summary>
+        // Safe off the main thread, unlike Application.isEditor: decided when compiling.
         public static bool ThreadSafeIsEditor()
         {
 #if UNITY_EDITOR
@@ -27,7 +27,7 @@ namespace Beldaria.Utility
             return new Color(color.r, color.g, color.b, alpha);
         }
 
-        /// <summary>Wraps value into min..max-1, e.g. Wrap(3, 0, 3) is 0.</summary>
+        // Wraps value into min..max-1, e.g. Wrap(3, 0, 3) is 0.
         public static int Wrap(int value, int min, int max)
         {
             var range = max - min;

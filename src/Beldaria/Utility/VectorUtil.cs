@@ -4,7 +4,7 @@ namespace Beldaria.Utility
 {
     public static class VectorUtil
     {
-        /// <summary>The element of points nearest to pos.</summary>
+        // The element of points nearest to pos.
         public static Vector2 GetClosestPos(Vector2 pos, Vector2[] points)
         {
             var closest = pos;
@@ -21,7 +21,7 @@ namespace Beldaria.Utility
             return closest;
         }
 
-        /// <summary>The point on the outline of the closed polygon nearest to pos.</summary>
+        // The point on the outline of the closed polygon nearest to pos.
         public static Vector2 GetNearestPointOnPolygon(Vector2 pos, Vector2[] polygon)
         {
             var nearest = pos;

@@ -27,10 +27,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Initialization
 {
-    /// <summary>
-    /// Creates every service D holds, in the order their constructors need, on one persistent
-    /// object, and marks D initialized once the game config is there and the segments are loaded.
-    /// </summary>
+    // Creates D's services in the order their constructors need; D is initialized once config and segments are loaded.
     public class DInitializer : MonoBehaviour
     {
         private static DInitializer _instance;
@@ -121,9 +118,7 @@ namespace ProjectSwing.Initialization
             D.iapStore = new IAPStore();
         }
 
-        /// <summary>
-        /// Scene art that does not ship comes back as a blank placeholder, as Resources gives it.
-        /// </summary>
+        // Scene art that does not ship comes back as a blank placeholder, as Resources gives it.
         private T CreateFromPrefab<T>(string path) where T : Component
         {
             return Instantiate(Resources.Load<T>(path), transform);

@@ -2,10 +2,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Initialization
 {
-    /// <summary>
-    /// Normal hooks run at once; Delayed hooks wait until D is initialized. Update hooks and
-    /// OnDestroyedAfterAwake run only once this component's DelayedAwake has run.
-    /// </summary>
+    // Normal hooks run at once; Delayed hooks wait until D is initialized.
     public abstract class DependentMonoBehaviour : MonoBehaviour
     {
         private bool _didDelayedAwake;

@@ -2,9 +2,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Pickups
 {
-    /// <summary>
-    /// A coin in a segment: collecting it counts for the round and earns currency, then it goes.
-    /// </summary>
+    // A coin in a segment: collecting it counts for the round and earns currency, then it goes.
     public class CoinPickup : MonoBehaviour, IPickupable
     {
         public void Pickup()

@@ -2,10 +2,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Pickups
 {
-    /// <summary>
-    /// Chance that a segment holds a gift: none early in the round or right after a gift, then
-    /// growing with every segment without one, up to a cap.
-    /// </summary>
+    // No gift early in the round or soon after one, then a chance growing per segment up to a cap.
     public class GiftPickupChance
     {
         private const int   FIRST_GIFT_SEGMENT          = 3;

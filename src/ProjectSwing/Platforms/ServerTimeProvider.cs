@@ -7,17 +7,12 @@ using UnityEngine;
 
 namespace ProjectSwing.Platforms
 {
-    /// <summary>
-    /// Server time (UTC) from the Date header of a time server's answer, advanced by real time
-    /// since that answer. The first server that answers wins; any after the first is a fallback.
-    /// </summary>
+    // Server time (UTC) from a time server's Date header, advanced by real time; the first server that answers wins.
     public class ServerTimeProvider
     {
         private const float RETRY_SECONDS = 30f;
 
-        /// <summary>
-        /// The time servers in order of preference; set before the provider is created.
-        /// </summary>
+        // The time servers in order of preference; set before the provider is created.
         public static string[] timeServerUrls = { "http://localhost:8080/", "http://localhost:8081/" };
 
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
@@ -25,9 +20,7 @@ namespace ProjectSwing.Platforms
         private DateTime? _retrievedTime;
         private float _retrievedAtRealtime;
 
-        /// <summary>
-        /// Previous and new time; the new one is null when no server answered.
-        /// </summary>
+        // Previous and new time; the new one is null when no server answered.
         public event Action<DateTime?, DateTime?> retrievedServerTime;
 
         public event Action<string> usedFallbackServer;

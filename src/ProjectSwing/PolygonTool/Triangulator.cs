@@ -3,9 +3,7 @@ using UnityEngine;
 
 namespace ProjectSwing.PolygonTool
 {
-    /// <summary>
-    /// Splits a simple polygon into triangles by ear clipping; the triangles wind clockwise.
-    /// </summary>
+    // Splits a simple polygon into triangles by ear clipping; the triangles wind clockwise.
     public class Triangulator
     {
         private readonly Vector2[] _points;

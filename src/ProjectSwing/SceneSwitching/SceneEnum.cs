@@ -3,9 +3,7 @@ using Beldaria.Logging;
 
 namespace ProjectSwing.SceneSwitching
 {
-    /// <summary>
-    /// The game's scenes; each name is the scene's name in the build.
-    /// </summary>
+    // The game's scenes; each name is the scene's name in the build.
     public enum SceneEnum
     {
         GameScene
@@ -18,9 +16,7 @@ namespace ProjectSwing.SceneSwitching
             return scene.ToString();
         }
 
-        /// <summary>
-        /// Any other scene counts as the game scene, the one that a reload should bring back.
-        /// </summary>
+        // Any other scene counts as the game scene, the one that a reload should bring back.
         public static SceneEnum GetSceneEnum(this string sceneName)
         {
             if (Enum.TryParse(sceneName, out SceneEnum scene))

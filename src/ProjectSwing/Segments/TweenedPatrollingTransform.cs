@@ -1,7 +1,7 @@
 using System.Collections;
 using Beldaria.Tweening;
 using Beldaria.Tweening.Tweens;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 
 namespace ProjectSwing.Segments

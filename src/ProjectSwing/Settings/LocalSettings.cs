@@ -5,9 +5,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Settings
 {
-    /// <summary>
-    /// Settings kept on this device only, in PlayerPrefs.
-    /// </summary>
+    // Settings kept on this device only, in PlayerPrefs.
     public static class LocalSettings
     {
         public static event Action completedTutorialChanged;
@@ -56,9 +54,7 @@ namespace ProjectSwing.Settings
             }
         }
 
-        /// <summary>
-        /// DateTime.MinValue until the first opt-in gift, so the first one is ready at once.
-        /// </summary>
+        // DateTime.MinValue until the first opt-in gift, so the first one is ready at once.
         public static DateTime lastOptInGiftTime
         {
             get

@@ -1,7 +1,7 @@
 using RenveVex.Tweening;
 using Beldaria.Audio;
 using Beldaria.Tweening.Tweens;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 using UnityEngine.UI;
 

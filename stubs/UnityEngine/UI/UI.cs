@@ -13,7 +13,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         public virtual Color color
         {
@@ -21,31 +20,21 @@ namespace UnityEngine.UI
             set => m_Color = value;
         }
 
-        public virtual bool raycastTarget
-        {
-            get => m_RaycastTarget;
-            set => m_RaycastTarget = value;
-        }
-
         public virtual void SetMaterialDirty() { }
         public virtual void SetVerticesDirty() { }
         protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
     }
 
-    public abstract class MaskableGraphic : Graphic
+    public class Image : Graphic
     {
     }
 
-    public class Image : MaskableGraphic
-    {
-    }
-
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture { get; set; }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text { get; set; } = "";
     }
@@ -108,31 +97,20 @@ namespace UnityEngine.UI
         public virtual void SetLayoutVertical() { }
     }
 
-    public abstract class LayoutGroup : UIBehaviour
+    public class VerticalLayoutGroup : UIBehaviour
     {
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    public class GraphicRaycaster : UIBehaviour
     {
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class GraphicRaycaster : BaseRaycaster
-    {
-        public override Camera eventCamera => null;
-
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        public virtual void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var corners = new Vector3[4];
             var graphics = GetComponentsInChildren<Graphic>();
             for (int i = graphics.Length - 1; i >= 0; i--)
             {
-                var graphic = graphics[i];
-                var rt = graphic.GetComponent<RectTransform>();
-                if (!graphic.enabled || !graphic.raycastTarget || rt == null || !BlocksRaycasts(graphic.transform))
+                var rt = graphics[i].GetComponent<RectTransform>();
+                if (!graphics[i].enabled || rt == null)
                 {
                     continue;
                 }
@@ -140,31 +118,9 @@ namespace UnityEngine.UI
                 var area = new Rect(corners[0].x, corners[0].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y);
                 if (area.Contains(eventData.position))
                 {
-                    resultAppendList.Add(new RaycastResult
-                    {
-                        gameObject = graphic.gameObject,
-                        module = this,
-                        index = resultAppendList.Count,
-                        depth = i,
-                        screenPosition = eventData.position
-                    });
+                    resultAppendList.Add(new RaycastResult { gameObject = graphics[i].gameObject });
                 }
             }
-        }
-
-        private static bool BlocksRaycasts(Transform t)
-        {
-            for (; t != null; t = t.parent)
-            {
-                foreach (var group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.blocksRaycasts)
-                    {
-                        return false;
-                    }
-                }
-            }
-            return true;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Beldaria.Web.Observables
         void Subscribe(Action<T> onChange);
     }
 
-    /// <summary>A value that tells its subscribers when it changes; subscribing calls back at once with the current value.</summary>
+    // A value that tells its subscribers when it changes; subscribing calls back at once with the current value.
     public class Observable<T> : IObservable<T>
     {
         private T _value;

@@ -1,6 +1,6 @@
 using Beldaria.Tweening;
 using Beldaria.Tweening.Tweens;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 
 namespace ProjectSwing.Enemies.EnemyBehaviours

@@ -1,8 +1,8 @@
 using System.Collections;
 using Beldaria;
 using Beldaria.Tweening.Tweens;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
-using ProjectSwing.Tutorial;
+using Beldaria.Utility;
+using static Beldaria.Utility.Easing;
 using UnityEngine;
 
 namespace ProjectSwing.Enemies.EnemyBehaviours
@@ -42,7 +42,7 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
                 .To(Quaternion.Euler(0f, 0f, -25f) * _arm.localRotation)
                 .InDuration(2f)
                 .WithEasing(Easing.EaseInOutSine)
-                .WithPlayMode(Beldaria.PlayMode.PingPong);
+                .WithPlayMode(PlayMode.PingPong);
 
             // Bob range comes from the position at awake, so the enemy always bobs around its
             // spawn point.
@@ -51,14 +51,14 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
                 .From(transform.position + transform.up * 0.12f)
                 .To(transform.position - transform.up * 0.12f)
                 .WithEasing(Easing.EaseInOutSine)
-                .WithPlayMode(Beldaria.PlayMode.PingPong)
+                .WithPlayMode(PlayMode.PingPong)
                 .InDuration(0.7f);
 
             exclamationTween = new LocalScaleTween()
                 .WithTarget(_exclamationMark.transform)
                 .From(_exclamationMark.transform.localScale * 0.8f)
                 .To(_exclamationMark.transform.localScale * 1.2f)
-                .WithPlayMode(Beldaria.PlayMode.PingPongOnce)
+                .WithPlayMode(PlayMode.PingPongOnce)
                 .WithEasing(Easing.EaseOutExpo)
                 .InDuration(0.4f);
 
@@ -120,12 +120,6 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
 
             _arm.localRotation = _originalArmRotation;
             _gun.SetActive(true);
-
-            // Until the tutorial lets the player fly free, the enemy waits here with its collider off.
-            while (D.tutorialState.isRunningTutorial && D.tutorialState.currentPhase != TutorialState.Phase.Free)
-            {
-                yield return null;
-            }
 
             _collider.enabled = true;
             _changeToPursuing = true;

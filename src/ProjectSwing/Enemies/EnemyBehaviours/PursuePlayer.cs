@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Beldaria.Utility;
-using ProjectSwing.Tutorial;
 using UnityEngine;
 
 namespace ProjectSwing.Enemies.EnemyBehaviours
@@ -57,12 +56,6 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
         public State Move()
         {
             if (!D.playerPosTracker.hasValidPosition)
-            {
-                return State.Pursuing;
-            }
-
-            if (D.tutorialState.isRunningTutorial &&
-                D.tutorialState.currentPhase != TutorialState.Phase.Free)
             {
                 return State.Pursuing;
             }

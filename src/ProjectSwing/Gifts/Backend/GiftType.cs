@@ -1,7 +1,7 @@
 namespace ProjectSwing.Gifts.Backend {
-    public enum GiftType {
-        Basic,
-        Daily,
-        OptIn
-    }
+	public enum GiftType {
+		Basic,
+		Daily,
+		OptIn
+	}
 }

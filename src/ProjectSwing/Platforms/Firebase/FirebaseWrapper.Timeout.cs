@@ -11,10 +11,7 @@ namespace ProjectSwing.Platforms.Firebase
     {
         private const float TASK_TIMEOUT_SECONDS = 10f;
 
-        /// <summary>
-        /// After a fixed real-time wait, logs the message and calls back on the main thread if the
-        /// task still hasn't finished. A late result may still arrive afterwards.
-        /// </summary>
+        // Logs and calls onTimeout if the task hasn't finished after a fixed real-time wait.
         private void CheckForTaskTimeout(Task task, string timeoutMessage, Action onTimeout)
         {
             D.mainThreadDispatcher.Enqueue(() => CoroutineRunner.Start(TimeoutCoroutine(task, timeoutMessage, onTimeout)));

@@ -1,5 +1,6 @@
 using Beldaria.Tweening.Tweens;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using Beldaria.Utility;
+using static Beldaria.Utility.Easing;
 using ProjectSwing.Initialization;
 using ProjectSwing.Shop.Backend;
 using UnityEngine;

@@ -1,7 +1,8 @@
 using System.Collections;
 using Beldaria.Audio;
 using Beldaria.Tweening.Tweens;
-using Beldaria.Utility; using static Beldaria.Utility.Easing;
+using Beldaria.Utility;
+using static Beldaria.Utility.Easing;
 using ProjectSwing.Gifts.UI;
 using ProjectSwing.Shop.Backend;
 using ProjectSwing.UI;

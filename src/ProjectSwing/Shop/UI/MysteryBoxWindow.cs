@@ -9,9 +9,7 @@ using UnityEngine.UI;
 
 namespace ProjectSwing.Shop.UI
 {
-    /// <summary>
-    /// Takes the box price, rolls a cosmetic, flies the box in and opens it on tap to reveal it.
-    /// </summary>
+    // Takes the box price, rolls a cosmetic, flies the box in and opens it on tap to reveal it.
     public class MysteryBoxWindow : UIModule
     {
         public const int BOX_PRICE = 1000;

@@ -4,9 +4,7 @@ using UnityEngine.UI;
 
 namespace ProjectSwing.Shop.UI
 {
-    /// <summary>
-    /// Buys the centred product with coins or through the store; hidden when it can't be bought.
-    /// </summary>
+    // Buys the centred product with coins or through the store; hidden when it can't be bought.
     public class PurchaseButton : MonoBehaviour
     {
         [SerializeField] private Button _button;

@@ -39,7 +39,7 @@ namespace ProjectSwing.UI.Buttons
             .To(new Color(1f, 0.7f, 0f))
             .InDuration(1f)
             .WithEasing(EaseInOutSine)
-            .WithPlayMode(Beldaria.PlayMode.PingPong);
+            .WithPlayMode(PlayMode.PingPong);
 
             _iconScaleTween = (LocalScaleTween)new LocalScaleTween()
             .WithTarget(_icon.transform)
@@ -47,7 +47,7 @@ namespace ProjectSwing.UI.Buttons
             .To(_icon.transform.localScale * 1.28f)
             .InDuration(1f)
             .WithEasing(EaseInOutSine)
-            .WithPlayMode(Beldaria.PlayMode.PingPong);
+            .WithPlayMode(PlayMode.PingPong);
         }
 
         protected override void DelayedOnEnable()
