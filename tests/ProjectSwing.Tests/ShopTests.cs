@@ -277,8 +277,7 @@ namespace ProjectSwing.Tests
                 shop.Tap(shop.characters, 1);
                 D.saveState.coins = 100;
                 Assert.True(shop.characterButton.gameObject.activeSelf);
-                Assert.False(shop.characterButton.GetComponent<Button>().interactable);
-                D.shop.PurchaseProduct(shop.characters.currentProduct);
+                Assert.True(EngineHost.Click(shop.characterButton.gameObject));
                 Assert.Equal(100, D.saveState.coins);
                 Assert.DoesNotContain("character03", D.saveState.ownedCharacterIds);
                 Assert.Equal("character02", D.saveState.usedCharacterId);

@@ -25,7 +25,6 @@ namespace ProjectSwing.Shop.UI
             if (status == ItemStatus.CoinPurchase)
             {
                 _priceText.text = product.model.price.ToString();
-                _button.interactable = D.saveState.coins >= product.model.price;
                 _button.onClick.AddListener(() =>
                 {
                     D.shop.PurchaseProduct(product);
@@ -40,7 +39,6 @@ namespace ProjectSwing.Shop.UI
                 // The store's metadata is null until IAP has initialized.
                 var metadata = D.iapStore.GetProductMetadata(product);
                 _priceText.text = metadata != null ? metadata.localizedPriceString : "";
-                _button.interactable = metadata != null;
                 _button.onClick.AddListener(() => D.iapStore.BuyProduct(product));
             }
         }
