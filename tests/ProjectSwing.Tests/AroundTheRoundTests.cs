@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using Beldaria.Audio;
 using Beldaria.Files;
+using ProjectSwing.CameraControl;
 using MyNamespace;
 using ProjectSwing.GameEvents;
 using ProjectSwing.Gifts.Backend;
@@ -435,6 +436,13 @@ namespace ProjectSwing.Tests
             var body = player.GetComponent<Rigidbody2D>();
             Func<int> rewound = Count("reversedPlayerCompletely"), completions = Count("completedTutorial");
             var tutorial = D.tutorialState;
+            var cam = Node("Main Camera", null, false, typeof(Camera), typeof(CameraAspectFixer));
+            cam.tag = "MainCamera";
+            With<CameraMovement>(cam, "_backgroundCamera", Node("Background", cam.transform, true, typeof(Camera)).GetComponent<Camera>());
+            cam.AddComponent<ZoomOutAnimation>();
+            cam.SetActive(true);
+            Game.Step();
+            var zoomedIn = cam.transform.position.x;
             void At(float x, float y, int frames = 1)
             {
                 player.transform.position = new Vector3(x, y);
@@ -446,10 +454,13 @@ namespace ProjectSwing.Tests
             Assert.Equal(Phase.FirstRotation, tutorial.currentPhase);
             for (int i = 1; i <= 20; i++) At(-2, i * 0.1f);
             Assert.Equal(TutorialTime.TUTORIAL_TIME_SCALE, Time.timeScale);
+            var held = cam.transform.position.x;
+            Assert.True(zoomedIn < held && held < 0f);
             Hold(false, 2);
             Assert.Equal(0f, Time.timeScale);
             Game.Step(10);
             Assert.Equal(1, rewound());
+            Assert.InRange(cam.transform.position.x, zoomedIn, held - 0.01f);
             Assert.InRange(player.transform.position.y, 0f, 0.5f);
 
             At(1, 0);
