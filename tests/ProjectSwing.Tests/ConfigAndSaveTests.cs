@@ -21,15 +21,6 @@ namespace ProjectSwing.Tests
         static string Resource(string name) => Path.Combine(Application.dataPath, "Resources", name);
         static string LocalConfigCopy => Path.Combine(Application.persistentDataPath, "gameConfig.json");
 
-        static string Logged(Action action)
-        {
-            var old = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { action(); } finally { Console.SetOut(old); }
-            return log.ToString();
-        }
-
         static void StepUntil(Func<bool> done)
         {
             for (int i = 0; i < 400 && !done(); i++)
@@ -61,7 +52,7 @@ namespace ProjectSwing.Tests
         {
             var path = Resource("selected-config.txt");
             var shipped = File.ReadAllBytes(path);
-            void Fails(string log) => Assert.Contains(log, Logged(() => Assert.IsType<ReleaseConfig>(new SelectedConfig(true).Get())));
+            void Fails(string log) => Assert.Contains(log, Game.Logged(() => Assert.IsType<ReleaseConfig>(new SelectedConfig(true).Get())));
             try
             {
                 Assert.IsType<ReleaseConfig>(new SelectedConfig(true).Get());
@@ -151,16 +142,16 @@ namespace ProjectSwing.Tests
 
                 File.WriteAllText(LocalConfigCopy, File.ReadAllText(LocalConfigCopy).Replace("60", "61"));
                 LocalGameConfigProvider local = null;
-                Assert.Contains("tampered", Logged(() => local = new LocalGameConfigProvider()));
+                Assert.Contains("tampered", Game.Logged(() => local = new LocalGameConfigProvider()));
                 Assert.Equal(fallback, ConfigOf(local).gameSettings.secondsBetweenAds);
                 Assert.True(local.initializedObservable.value);
 
                 new ChecksumFile(LocalConfigCopy, "GAME_CONFIG_CHECKSUM_SECRET_PLACEHOLDER").WriteAllText(
                     "{\"gameSettings\":{\"secondsPlayedBeforeAds\":1,\"secondsBetweenAds\":1,\"secondsSinceStartupBeforeAds\":1,\"secondsBetweenOptInGifts\":1}}");
-                Assert.Contains("invalid JSON", Logged(() => local = new LocalGameConfigProvider()));
+                Assert.Contains("invalid JSON", Game.Logged(() => local = new LocalGameConfigProvider()));
                 Assert.Equal(fallback, ConfigOf(local).gameSettings.secondsBetweenAds);
                 new ChecksumFile(LocalConfigCopy, "GAME_CONFIG_CHECKSUM_SECRET_PLACEHOLDER").WriteAllText("{\"shop\":{\"characters\":{},\"spaceships\":{}}}");
-                Assert.Contains("invalid JSON", Logged(() => local = new LocalGameConfigProvider()));
+                Assert.Contains("invalid JSON", Game.Logged(() => local = new LocalGameConfigProvider()));
                 Assert.Equal(fallback, ConfigOf(local).gameSettings.secondsBetweenAds);
             }
             finally
@@ -239,7 +230,7 @@ namespace ProjectSwing.Tests
                 Write(new SaveState { coins = 50, totalCoinsCollected = 50 });
                 File.WriteAllText(LocalSaveStorage.SAVE_LOCATION, File.ReadAllText(LocalSaveStorage.SAVE_LOCATION).Replace("50", "51"));
                 SaveStateManager manager = null;
-                Assert.Contains("tampered", Logged(() => manager = Retire(new SaveStateManager())));
+                Assert.Contains("tampered", Game.Logged(() => manager = Retire(new SaveStateManager())));
                 Assert.Equal(0, manager.saveBroadcaster.currentSaveState.coins);
 
                 var editor = new EditorSaveStorage();

@@ -34,26 +34,14 @@ namespace ProjectSwing.Tests
         static string AnalyticsLog => Path.Combine(Game.DataPath, "analytics.log");
         static string LocalConfigFile => Path.Combine(Game.DataPath, "gameConfig.json");
 
-        // Frames paced near real time: the stand-in's continuations land on pool threads, and the game's
-        // Firebase timeout (10 s of engine time) must not outrun them.
-        static void Run(float seconds) => RunUntil(() => false, seconds);
-
-        static bool RunUntil(Func<bool> done, float seconds = 5f)
-        {
-            for (float t = 0; t < seconds && !done(); t += Game.Frame)
-            {
-                Thread.Sleep(1);
-                Game.Step();
-            }
-            return done();
-        }
+        // Frames paced near real time, so the game's Firebase timeout (10 s of engine time) doesn't outrun the stand-in.
+        static void Run(float seconds) => Game.RunUntil(() => false, seconds);
 
         // The booted game, once its Firebase connection is up (it comes after D's own initialization).
         static void Boot()
         {
-            ThreadPool.SetMinThreads(8, 8);
             Game.Boot();
-            Assert.True(RunUntil(() => D.firebaseWrapper.initializedObservable.value), "Firebase did not connect");
+            Assert.True(Game.RunUntil(() => D.firebaseWrapper.initializedObservable.value), "Firebase did not connect");
         }
 
         static DatabaseReference Node(DatabaseReference root, params string[] path) =>
@@ -73,7 +61,7 @@ namespace ProjectSwing.Tests
         static void LogIn()
         {
             if (!FB.IsLoggedIn) D.facebookLoginService.Login(null);
-            Assert.True(RunUntil(() => D.firebaseWrapper.isAuthenticatedObservable.value), "not authenticated");
+            Assert.True(Game.RunUntil(() => D.firebaseWrapper.isAuthenticatedObservable.value), "not authenticated");
         }
 
         // The login service polls Facebook every 0.5 s: a change it never saw is no change.
@@ -81,7 +69,7 @@ namespace ProjectSwing.Tests
         {
             Run(0.6f);
             D.facebookLoginService.Logout();
-            Assert.True(RunUntil(() => !D.firebaseWrapper.isAuthenticatedObservable.value), "still authenticated");
+            Assert.True(Game.RunUntil(() => !D.firebaseWrapper.isAuthenticatedObservable.value), "still authenticated");
         }
 
         static object Field(object o, string name) =>
@@ -91,7 +79,7 @@ namespace ProjectSwing.Tests
 
         static void ClearBar()
         {
-            Assert.True(RunUntil(() => !(bool)Field(D.notificationBar, "_isShowingNotification"), 10f));
+            Assert.True(Game.RunUntil(() => !(bool)Field(D.notificationBar, "_isShowingNotification"), 10f));
             BarText.text = "";
         }
 
@@ -151,7 +139,7 @@ namespace ProjectSwing.Tests
                 D.saveNotifier.NotifyOnNextCloudSave();
                 LogIn();
                 Assert.Equal(uid, D.firebaseWrapper.userId);
-                Assert.True(RunUntil(() => cloudSaves > 0));
+                Assert.True(Game.RunUntil(() => cloudSaves > 0));
 
                 Assert.Equal(coins + 700, D.saveState.coins);
                 Assert.Equal(total + 1000, D.saveState.totalCoinsCollected);
@@ -188,7 +176,7 @@ namespace ProjectSwing.Tests
             {
                 LogIn();
                 string uid = D.firebaseWrapper.userId;
-                Assert.True(RunUntil(() => Read("users", uid) != null));
+                Assert.True(Game.RunUntil(() => Read("users", uid) != null));
                 LogOut();
                 SaveHelper.EarnCurrency(3);
                 Run(6);
@@ -201,7 +189,7 @@ namespace ProjectSwing.Tests
                 D.saveNotifier.NotifyOnNextCloudSave();
                 Run(9);
                 LogIn();
-                Assert.True(RunUntil(() => (int)Read("users", uid)["totalCoinsCollected"] == total));
+                Assert.True(Game.RunUntil(() => (int)Read("users", uid)["totalCoinsCollected"] == total));
                 Assert.Equal(coins, D.saveState.coins);
                 Assert.Equal("", BarText.text);
 
@@ -209,7 +197,7 @@ namespace ProjectSwing.Tests
                 LogOut();
                 Write(SaveJson(s => { s["ownedCharacterIds"] = new JArray(owned.Append("character02")); s["coins"] = coins - 1; }).ToString(), "users", uid);
                 LogIn();
-                Assert.True(RunUntil(() => D.saveState.ownedCharacterIds.Length == owned.Length + 1));
+                Assert.True(Game.RunUntil(() => D.saveState.ownedCharacterIds.Length == owned.Length + 1));
                 Assert.Equal(coins - 1, D.saveState.coins);
             }
             finally
@@ -250,11 +238,11 @@ namespace ProjectSwing.Tests
             {
                 Write(config.ToString(), "config");
                 Reconnect(remote);
-                Assert.True(RunUntil(() => chain.configObservable.value != active));
+                Assert.True(Game.RunUntil(() => chain.configObservable.value != active));
                 var used = chain.configObservable.value;
                 Assert.Equal(4321, used.shop.characters["character02"].price);
                 Assert.Equal(4321, Price("character02"));
-                Assert.True(RunUntil(() => File.Exists(LocalConfigFile) && File.ReadAllText(LocalConfigFile) != before));
+                Assert.True(Game.RunUntil(() => File.Exists(LocalConfigFile) && File.ReadAllText(LocalConfigFile) != before));
                 GameConfigModel local = null;
                 new LocalGameConfigProvider().GetConfig(c => local = c);
                 Assert.Equal(4321, local.shop.characters["character02"].price);
@@ -401,7 +389,7 @@ namespace ProjectSwing.Tests
             {
                 // It points the app at its own database URL, so its data lands in that database's file.
                 JObject data = null;
-                Assert.True(RunUntil(() => FirebaseAuth.DefaultInstance.CurrentUser != null &&
+                Assert.True(Game.RunUntil(() => FirebaseAuth.DefaultInstance.CurrentUser != null &&
                     (data = ReadAt(FirebaseDatabase.DefaultInstance.RootReference, "users", FirebaseAuth.DefaultInstance.CurrentUser.UserId))?["ownedSpaceshipIdsd"] != null));
                 var uid = FirebaseAuth.DefaultInstance.CurrentUser.UserId;
                 Assert.Equal(360, (int)data["highscore"]);

@@ -43,14 +43,6 @@ namespace ProjectSwing.Tests
 
         static string[] Names(IEnumerable<Banner> banners) => banners.Select(b => b.prefab.name).ToArray();
 
-        static string Logged(Action action)
-        {
-            var (old, log) = (Console.Out, new StringWriter());
-            Console.SetOut(log);
-            try { action(); } finally { Console.SetOut(old); }
-            return log.ToString();
-        }
-
         // Records gift events; on Dispose puts back the save, local settings and ads stand-in, closes the gift
         // windows left open and destroys the objects made.
         sealed class Scope : IDisposable
@@ -121,31 +113,6 @@ namespace ProjectSwing.Tests
 
         static bool Press(Component owner) => EngineHost.Click(Get<Button>(owner, "_button").gameObject);
 
-        // A time server on this machine answering with the given Date.
-        static HttpListener TimeServer(DateTime date)
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
-            l.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Task.Run(async () =>
-            {
-                try
-                {
-                    for (var c = await listener.GetContextAsync(); ; c = await listener.GetContextAsync())
-                    {
-                        c.Response.Headers["Date"] = date.ToString("r");
-                        c.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            });
-            return listener;
-        }
-
         // The gift window as the game scene holds it: box-opening window, buttons, reward text, double button.
         static GiftWindow NewGiftWindow(Scope scope)
         {
@@ -198,7 +165,7 @@ namespace ProjectSwing.Tests
             Game.Boot();
             var giver = D.dailyGiftGiver;
             var serverNow = DateTime.UtcNow.Date.AddDays(3).AddHours(5);
-            using (var server = TimeServer(serverNow))
+            using (var server = Game.TimeServer(Game.FreeUrl(), () => serverNow))
             using (var scope = new Scope())
             {
                 // Without server time the first gift is free; a later one asks for the internet.
@@ -228,7 +195,7 @@ namespace ProjectSwing.Tests
 
                 // Redeeming early logs and changes nothing.
                 Assert.False(giver.GiftCooldownOver());
-                Assert.Contains("not available", Logged(giver.GiveGift));
+                Assert.Contains("not available", Game.Logged(giver.GiveGift));
                 Assert.Equal((1, daily + 1), (D.saveState.freeGiftsReceived, Gifts(GiftType.Daily)));
 
                 // The wait after the n-th gift, by server time only (the device clock says it is over).
@@ -428,7 +395,7 @@ namespace ProjectSwing.Tests
                 Advertisement.StandInReady = true;
                 Advertisement.StandInResult = ShowResult.Failed;
                 List<AdEventData> ads = null;
-                Assert.Contains("Failed to show ad of type: Normal", Logged(() => ads = LoadGameScene()));
+                Assert.Contains("Failed to show ad of type: Normal", Game.Logged(() => ads = LoadGameScene()));
                 Assert.Equal(ShowResult.Failed, ads.Single().result);
                 Assert.Equal((float)D.saveState.secondsPlayed, LocalSettings.lastAdTime);
             }

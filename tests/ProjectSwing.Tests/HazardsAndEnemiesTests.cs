@@ -131,15 +131,6 @@ namespace ProjectSwing.Tests
             for (float t = 0f; t < seconds && !done(); t += Game.Frame) Game.Step();
         }
 
-        static string Logged(Action action)
-        {
-            var old = Console.Out;
-            var log = new System.IO.StringWriter();
-            Console.SetOut(log);
-            try { action(); } finally { Console.SetOut(old); }
-            return log.ToString();
-        }
-
         static Camera MainCamera(Scene scene)
         {
             var go = scene.Root("Main Camera", typeof(Camera));
@@ -455,7 +446,7 @@ namespace ProjectSwing.Tests
                 Assert.Equal((false, false), (player.rope.isConnected, point.activeSelf));
                 Assert.Same(despawning, exploded);
                 Assert.True(Vector2.Distance(new Vector2(0f, -25f), player.GetComponent<Rigidbody2D>().velocity) < 1e-3f);
-                Assert.Contains("Detach called on inactive DespawningPoint", Logged(despawning.Detached));
+                Assert.Contains("Detach called on inactive DespawningPoint", Game.Logged(despawning.Detached));
 
                 Game.Run(7.2f);
                 Assert.Equal((true, point.transform.position), (point.activeSelf, shake.position));
@@ -538,7 +529,7 @@ namespace ProjectSwing.Tests
                 EngineHost.PressKey(KeyCode.D, Game.Frame);
                 Assert.Equal((1, PlayerMain.State.Alive), (D.livesTracker.livesLeft, player.currentState));
 
-                Assert.Contains("SpikeDetector detected something that is not Spikes: Water", Logged(() => EngineHost.SendTrigger("OnTriggerEnter2D", sensor, water)));
+                Assert.Contains("SpikeDetector detected something that is not Spikes: Water", Game.Logged(() => EngineHost.SendTrigger("OnTriggerEnter2D", sensor, water)));
                 Game.Step();
                 Assert.Equal(1f, Time.timeScale);
             }

@@ -31,30 +31,10 @@ namespace ProjectSwing.Tests
 
         static void Set(object o, string field, object value) => o.GetType().GetField(field, Private).SetValue(o, value);
 
-        // Frames paced near real time: the Firebase stand-in's continuations land on pool threads.
-        static bool RunUntil(Func<bool> done, float seconds = 5f)
-        {
-            for (float t = 0; t < seconds && !done(); t += Game.Frame)
-            {
-                Thread.Sleep(1);
-                Game.Step();
-            }
-            return done();
-        }
-
         static void FirebaseBoot()
         {
             Game.Boot();
-            Assert.True(RunUntil(() => D.firebaseWrapper.initializedObservable.value), "Firebase did not connect");
-        }
-
-        static string Logged(Action action)
-        {
-            var old = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { action(); } finally { Console.SetOut(old); }
-            return log.ToString();
+            Assert.True(Game.RunUntil(() => D.firebaseWrapper.initializedObservable.value), "Firebase did not connect");
         }
 
         // A login button as its scene holds it: the module, a child Button, the login and logout labels.
@@ -152,11 +132,11 @@ namespace ProjectSwing.Tests
                 SaveHelper.EarnCurrency(1);
 
                 EngineHost.Click(button);
-                Assert.True(RunUntil(() => D.firebaseWrapper.isAuthenticatedObservable.value), "not authenticated");
+                Assert.True(Game.RunUntil(() => D.firebaseWrapper.isAuthenticatedObservable.value), "not authenticated");
                 string uid = D.firebaseWrapper.userId;
                 Assert.Equal(FirebaseAuth.DefaultInstance.CurrentUser.UserId, uid);
                 JObject cloud = null;
-                Assert.True(RunUntil(() =>
+                Assert.True(Game.RunUntil(() =>
                 {
                     var json = D.firebaseWrapper.databaseReference.Child("users").Child(uid).GetValueAsync().Result.GetRawJsonValue();
                     cloud = json == null ? null : JObject.Parse(json);
@@ -168,7 +148,7 @@ namespace ProjectSwing.Tests
 
                 EngineHost.Click(button);
                 Assert.False(FB.IsLoggedIn);
-                Assert.True(RunUntil(() => !D.firebaseWrapper.isAuthenticatedObservable.value), "still authenticated");
+                Assert.True(Game.RunUntil(() => !D.firebaseWrapper.isAuthenticatedObservable.value), "still authenticated");
                 Assert.True(login.activeSelf);
                 Assert.False(logout.activeSelf);
             }
@@ -195,7 +175,7 @@ namespace ProjectSwing.Tests
             {
                 D.saveState.ownedSpaceshipIds = ships.Where(s => s != "ship10").ToArray();
                 EngineHost.Click(button);
-                Assert.False(RunUntil(() => FB.IsLoggedIn || D.firebaseWrapper.isAuthenticatedObservable.value, 1.5f));
+                Assert.False(Game.RunUntil(() => FB.IsLoggedIn || D.firebaseWrapper.isAuthenticatedObservable.value, 1.5f));
                 Assert.True(login.activeSelf);
                 Assert.DoesNotContain("ship10", D.saveState.ownedSpaceshipIds);
             }
@@ -495,13 +475,13 @@ namespace ProjectSwing.Tests
             try
             {
                 PlayGamesPlatform.SignInSucceeds = false;
-                Assert.DoesNotContain("the achievements UI", Logged(() => { EngineHost.Click(achievements); Game.Step(); }));
+                Assert.DoesNotContain("the achievements UI", Game.Logged(() => { EngineHost.Click(achievements); Game.Step(); }));
                 Assert.False(D.googleLoginService.IsLoggedIn());
 
                 PlayGamesPlatform.SignInSucceeds = true;
-                Assert.Contains("showing the leaderboard", Logged(() => { EngineHost.Click(leaderboard); Game.Step(); }));
+                Assert.Contains("showing the leaderboard", Game.Logged(() => { EngineHost.Click(leaderboard); Game.Step(); }));
                 Assert.True(D.googleLoginService.IsLoggedIn());
-                Assert.Contains("showing the achievements UI", Logged(() => EngineHost.Click(achievements)));
+                Assert.Contains("showing the achievements UI", Game.Logged(() => EngineHost.Click(achievements)));
             }
             finally
             {

@@ -408,15 +408,6 @@ namespace ProjectSwing.Tests
             Assert.InRange(draws.Count(id => id == "character06") / 3000f, 0f, 0.15f / 29.8f + 0.01f);
         }
 
-        static string Logged(Action action)
-        {
-            var old = Console.Out;
-            var log = new System.IO.StringWriter();
-            Console.SetOut(log);
-            try { action(); } finally { Console.SetOut(old); }
-            return log.ToString();
-        }
-
         [Fact]
         public void IAPProductsAreRegisteredByStoreIdListedWithPricesAndAPurchaseAnswersUnpaid()
         {
@@ -431,7 +422,7 @@ namespace ProjectSwing.Tests
                 {
                     Game.Step();
                     Assert.Equal(new[] { "character15 | 0.99 USD", "ship18 | 0.99 USD" }, EngineHost.GuiDrawn);
-                    var log = Logged(() =>
+                    var log = Game.Logged(() =>
                     {
                         EngineHost.GuiPressed = "ship18 | 0.99 USD";
                         Game.Step(2);
@@ -440,7 +431,7 @@ namespace ProjectSwing.Tests
                     Assert.False(iap[1].IsOwned());
                     Assert.Equal("ship01", D.saveState.usedSpaceshipId);
 
-                    Assert.Contains("non-IAP item: character02", Logged(() => D.iapStore.BuyProduct(D.shop.GetProductFromId("character02"))));
+                    Assert.Contains("non-IAP item: character02", Game.Logged(() => D.iapStore.BuyProduct(D.shop.GetProductFromId("character02"))));
                     Assert.Null(D.iapStore.GetProductMetadata(D.shop.GetProductFromId("character02")));
                 }
                 finally
@@ -478,7 +469,7 @@ namespace ProjectSwing.Tests
                 Assert.Equal("character15", character15.id);
                 Assert.True(shop.characterButton.GetComponent<Button>().interactable);
                 Assert.Equal(D.iapStore.GetProductMetadata(character15).localizedPriceString, shop.characterButton.GetComponentInChildren<Text>().text);
-                Assert.Contains("IAP Purchase failed", Logged(() =>
+                Assert.Contains("IAP Purchase failed", Game.Logged(() =>
                 {
                     Assert.True(EngineHost.Click(shop.characterButton.gameObject));
                     Game.Step();

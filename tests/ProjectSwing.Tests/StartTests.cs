@@ -169,36 +169,6 @@ namespace ProjectSwing.Tests
             }
         }
 
-        static string FreeUrl()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
-            l.Stop();
-            return url;
-        }
-
-        // A time server on this machine: answers every request with its Date header.
-        static HttpListener TimeServer(string url)
-        {
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Task.Run(async () =>
-            {
-                try
-                {
-                    for (var c = await listener.GetContextAsync(); ; c = await listener.GetContextAsync())
-                    {
-                        c.Response.Headers["Date"] = DateTime.UtcNow.ToString("r");
-                        c.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            });
-            return listener;
-        }
-
         static void StepUntil(Func<bool> done)
         {
             for (int i = 0; i < 400 && !done(); i++)
@@ -213,8 +183,8 @@ namespace ProjectSwing.Tests
         {
             Game.Boot();
             var urls = ServerTimeProvider.timeServerUrls;
-            string up = FreeUrl(), down = FreeUrl();
-            var server = TimeServer(up);
+            string up = Game.FreeUrl(), down = Game.FreeUrl();
+            var server = Game.TimeServer(up, () => DateTime.UtcNow);
             try
             {
                 ServerTimeProvider.timeServerUrls = new[] { up, down };
@@ -249,11 +219,11 @@ namespace ProjectSwing.Tests
         {
             Game.Boot();
             var urls = ServerTimeProvider.timeServerUrls;
-            string later = FreeUrl();
+            string later = Game.FreeUrl();
             HttpListener server = null;
             try
             {
-                ServerTimeProvider.timeServerUrls = new[] { FreeUrl(), later };
+                ServerTimeProvider.timeServerUrls = new[] { Game.FreeUrl(), later };
                 var provider = new ServerTimeProvider();
                 var answers = new List<DateTime?>();
                 provider.retrievedServerTime += (p, n) => answers.Add(n);
@@ -261,7 +231,7 @@ namespace ProjectSwing.Tests
                 Assert.Equal(new DateTime?[] { null }, answers);
                 Assert.Null(provider.currentServerTime);
 
-                server = TimeServer(later);
+                server = Game.TimeServer(later, () => DateTime.UtcNow);
                 Game.Run(29);
                 Assert.Single(answers);
                 Game.Run(1.1f);
