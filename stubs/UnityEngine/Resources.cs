@@ -38,20 +38,18 @@ namespace UnityEngine
             }
             if (!cache.TryGetValue(path, out var asset))
             {
-                if (!File.Exists(baseName + ".json")) Debug.LogWarning("Resources.Load: no asset at '" + path + "'; a blank placeholder stands in");
+                bool hasSettings = File.Exists(baseName + ".json");
+                if (!hasSettings) Debug.LogWarning("Resources.Load: no asset at '" + path + "'; a blank placeholder stands in");
                 asset = typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || type == typeof(Object)
                     ? Template(shortName)
                     : Art(type, shortName);
                 cache[path] = asset;
+                // A prefab's settings may ship as <path>.json, fields by name, as a ScriptableObject's do.
+                if (hasSettings && asset is GameObject template && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+                    JsonConvert.PopulateObject(File.ReadAllText(baseName + ".json"), template.GetComponent(type), JsonSettings);
             }
             if (type.IsInstanceOfType(asset)) return asset;
-            if (asset is GameObject go && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-            {
-                var component = go.GetComponent(type);
-                // A prefab's settings may ship as <path>.json, fields by name, as a ScriptableObject's do.
-                if (File.Exists(baseName + ".json")) JsonConvert.PopulateObject(File.ReadAllText(baseName + ".json"), component, JsonSettings);
-                return component;
-            }
+            if (asset is GameObject go && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) return go.GetComponent(type);
             return null;
         }
 
