@@ -140,11 +140,8 @@ namespace UnityEngine
             }
         }
 
-        static void Set(string key, JToken value)
-        {
-            Prefs[key] = value;
-            Save();
-        }
+        // Kept in memory until Save, as in Unity.
+        static void Set(string key, JToken value) => Prefs[key] = value;
 
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);

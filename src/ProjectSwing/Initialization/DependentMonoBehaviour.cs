@@ -7,7 +7,6 @@ namespace ProjectSwing.Initialization
     {
         private bool _didDelayedAwake;
         private bool _startCalled;
-        private bool _destroyed;
 
         private void Awake()
         {
@@ -24,7 +23,7 @@ namespace ProjectSwing.Initialization
 
         private void OnDInitialized()
         {
-            if (_destroyed || this == null)
+            if (this == null)
             {
                 return;
             }
@@ -82,7 +81,6 @@ namespace ProjectSwing.Initialization
 
         private void OnDestroy()
         {
-            _destroyed = true;
             if (_didDelayedAwake)
             {
                 OnDestroyedAfterAwake();
