@@ -42,14 +42,23 @@ namespace ProjectSwing.Tests
                 Game.Add<ConnectionPoint>("Point", segment.transform).transform.localPosition = new Vector3(4, 15, 0);
                 for (int i = 0; i < coins; i++) Coin(new Vector3(-4, 3 + 3 * i, 0), segment.transform);
                 Game.Add<BoxCollider2D>("Spikes", segment.transform).gameObject.AddComponent<Spike>();
+                Pickup<GiftPickup>(new Vector3(4, 25, 0), segment.transform);
             }
         }
 
-        static CoinPickup Coin(Vector3 at, Transform parent = null)
+        static CoinPickup Coin(Vector3 at, Transform parent = null) => Pickup<CoinPickup>(at, parent);
+
+        static T Pickup<T>(Vector3 at, Transform parent = null) where T : Component
         {
-            var coin = Game.Add<CircleCollider2D>("Coin", parent);
-            coin.transform.localPosition = at;
-            return coin.gameObject.AddComponent<CoinPickup>();
+            var pickup = Game.Add<CircleCollider2D>(typeof(T).Name, parent);
+            pickup.transform.localPosition = at;
+            return pickup.gameObject.AddComponent<T>();
+        }
+
+        static void Touch(Collector collector, Component pickup)
+        {
+            EngineHost.SendTrigger("OnTriggerEnter2D", collector.gameObject, pickup.GetComponent<Collider2D>());
+            Game.Step();
         }
 
         static void Set(object target, string field, object value) =>
@@ -273,6 +282,10 @@ namespace ProjectSwing.Tests
                     round.MoveTo(1);
                     Assert.True(last.wasPassed);
                     Assert.False(Get<UnityEngine.UI.Text>(last, "_titleText").gameObject.activeSelf);
+                    // The passed last-score marker is gone before the highscore marker is due.
+                    D.gameEvents.InvokePlayerInputHappened();
+                    Game.Run(5.1f);
+                    Assert.True(last == null);
                     round.MoveTo(31);
                     Game.Step();
                     Assert.True(best.gameObject.activeSelf);
@@ -280,9 +293,8 @@ namespace ProjectSwing.Tests
                     Assert.False(best.wasPassed);
                     round.MoveTo(2 * Height);
                     Assert.True(best.wasPassed);
-                    D.gameEvents.InvokePlayerInputHappened();
                     Game.Run(5.1f);
-                    Assert.True(best == null && last == null);
+                    Assert.True(best == null);
                 }
             }
             finally
@@ -328,6 +340,103 @@ namespace ProjectSwing.Tests
         }
 
         [Fact]
+        public void FlyingThroughAHeartGivesALifeSoTheNextHitRespawnsInsteadOfEndingTheRound()
+        {
+            Game.Boot();
+            var completed = LocalSettings.completedTutorial;
+            Restart(true);
+            var (player, input, collector) = BuildPlayer(Vector3.zero);
+            var heart = Pickup<HeartPickup>(Vector3.zero);
+            try
+            {
+                Game.Step();
+                Assert.Equal(1, D.livesTracker.livesLeft);
+                Touch(collector, heart);
+                Assert.True(heart == null);
+                Assert.Equal(2, D.livesTracker.livesLeft);
+
+                player.LoseLife(DeathSource.Spikes);
+                Assert.Equal((1, PlayerMain.State.Ressurecting), (D.livesTracker.livesLeft, player.currentState));
+                Assert.NotEqual(Over, D.gameState.currentState);
+            }
+            finally
+            {
+                Destroy(player, input);
+                Restart(completed);
+            }
+        }
+
+        [Fact]
+        public void FlyingThroughAGiftAddsABasicGiftAndADeadPlayerCollectsNeitherPickup()
+        {
+            Game.Boot();
+            var completed = LocalSettings.completedTutorial;
+            Restart(true);
+            var (player, input, collector) = BuildPlayer(Vector3.zero);
+            GiftPickup gift = Pickup<GiftPickup>(Vector3.zero), second = Pickup<GiftPickup>(Vector3.zero);
+            var heart = Pickup<HeartPickup>(Vector3.zero);
+            int Basic() => D.saveState.ownedGifts.TryGetValue(Gifts.Backend.GiftType.Basic, out var n) ? n : 0;
+            int basic = Basic();
+            try
+            {
+                Game.Step();
+                Touch(collector, gift);
+                Assert.True(gift == null);
+                Assert.Equal(basic + 1, Basic());
+
+                player.LoseLife(DeathSource.Spikes);
+                Touch(collector, second);
+                Touch(collector, heart);
+                Assert.False(second == null || heart == null);
+                Assert.Equal((basic + 1, 0), (Basic(), D.livesTracker.livesLeft));
+            }
+            finally
+            {
+                Destroy(player, input, second, heart);
+                Restart(completed);
+            }
+        }
+
+        [Fact]
+        public void SpawnedSegmentsKeepTheirGiftByChanceCountedFromSegmentZeroEachRound()
+        {
+            Game.Boot();
+            var highscore = D.saveState.highscore;
+            // The indices of the spawned segments whose gift stayed, over one round of 40 segments.
+            List<int> Kept()
+            {
+                var kept = new SortedSet<int>();
+                using (var round = new Round())
+                {
+                    for (int i = 1; i <= 40; i++)
+                    {
+                        round.MoveTo(i * Height + 1);
+                        foreach (var pair in round.spawned)
+                            if (pair.Value != null && pair.Value.GetComponentInChildren<GiftPickup>(true) != null) kept.Add(pair.Key);
+                    }
+                }
+                return kept.ToList();
+            }
+            try
+            {
+                var first = Kept();
+                var second = Kept();
+                foreach (var kept in new[] { first, second })
+                {
+                    Assert.NotEmpty(kept);
+                    Assert.True(kept[0] >= 5, string.Join(",", kept));
+                    Assert.All(kept.Zip(kept.Skip(1), (a, b) => b - a), gap => Assert.True(gap >= 5, string.Join(",", kept)));
+                }
+                // Without a new count each round, the second round's first gift would come after the first round's last.
+                Assert.True(second[0] < first.Last() + 5, string.Join(",", first) + " / " + string.Join(",", second));
+            }
+            finally
+            {
+                D.saveState.highscore = highscore;
+            }
+        }
+
+        [Fact]
         public void GameParametersTestAveragesGeneratedRuns()
         {
             Game.Boot();
@@ -348,6 +457,8 @@ namespace ProjectSwing.Tests
                 float.Parse(Regex.Match(output.ToString(), "Average " + what + ": (\\S+)").Groups[1].Value, CultureInfo.CurrentCulture);
             Assert.InRange(Average("difficulty"), 1f, 3f);
             Assert.InRange(Average("gift coins"), 1f, Average("coins"));
+            // Every segment holds one to eight coins, counted though the provider keeps its segments inactive.
+            Assert.InRange(Average("coins") - Average("gift coins"), 40f, 320f);
         }
 
         [Fact]

@@ -256,16 +256,15 @@ namespace ProjectSwing.GameEvents
 
         private void UpdateMarkers(Player.PlayerMain player)
         {
-            if (!_highscoreMarker || !_lastScoreMarker) return;
+            // Each marker is checked and placed while it exists; a passed one destroys itself.
+            if (_highscoreMarker) _highscoreMarker.CheckIfPassed(player);
+            if (_lastScoreMarker) _lastScoreMarker.CheckIfPassed(player);
 
-            _highscoreMarker.CheckIfPassed(player);
-            _lastScoreMarker.CheckIfPassed(player);
-
-            PlaceHighscoreMarker(_highscoreMarker, D.saveState.highscore);
+            if (_highscoreMarker) PlaceHighscoreMarker(_highscoreMarker, D.saveState.highscore);
 
             // Example: with a highscore of 500, the last-score marker is shown only if the last
             // round scored below 400.
-            if (D.saveState.highscore > _lastRoundScore + MIN_SCORE_DIFF_TO_SHOW_LAST_SCORE)
+            if (_lastScoreMarker && D.saveState.highscore > _lastRoundScore + MIN_SCORE_DIFF_TO_SHOW_LAST_SCORE)
             {
                 PlaceHighscoreMarker(_lastScoreMarker, _lastRoundScore);
             }

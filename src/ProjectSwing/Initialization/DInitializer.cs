@@ -14,6 +14,7 @@ using ProjectSwing.Platforms;
 using ProjectSwing.Platforms.Facebook;
 using ProjectSwing.Platforms.Firebase;
 using ProjectSwing.Platforms.Google;
+using ProjectSwing.Pickups;
 using ProjectSwing.Player;
 using ProjectSwing.Segments;
 using ProjectSwing.Settings;
@@ -82,6 +83,7 @@ namespace ProjectSwing.Initialization
             EventInitializer.Initialize();
             AchievementUnlockerInitializer.Initialize();
             SpikeRemover.Initialize();
+            GiftPickupChance.Initialize();
             new SecretProductUnlocker();
         }
 

@@ -49,7 +49,7 @@ namespace ProjectSwing.Tests
 			for (int i = 0; i < NUM_SEGMENTS; i++)
 			{
 				Segment segment = D.segmentProvider.GetSegment(i);
-				var numCoins = segment.GetComponentsInChildren<CoinPickup>().Length;
+				var numCoins = segment.GetComponentsInChildren<CoinPickup>(true).Length;
 				totalCoins += numCoins;
 
 				// Passes the segment index and the number of segments since the last gift, which
