@@ -27,7 +27,7 @@ namespace Play
                         EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), argument, true), FrameTime);
                         break;
                     case "click":
-                        if (!EngineHost.Click(argument)) Console.WriteLine("no active GameObject named " + argument);
+                        if (!EngineHost.Click(argument)) Console.WriteLine("no active GameObject named " + argument + " that the click reaches");
                         EngineHost.Step(FrameTime);
                         break;
                     case "quit":

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): init, login with read permissions, logout and the access token with its expiry.
+// Stand-in for the Facebook SDK (Facebook.Unity): init, login with read permissions, logout and the access token with its expiry, the login kept in a file until logout.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,10 +30,15 @@ namespace Facebook.Unity
     public class AccessToken
     {
         internal AccessToken(string userId)
+            : this(userId, userId + "|" + Convert.ToHexString(RandomNumberGenerator.GetBytes(24)), DateTime.Now + TimeSpan.FromDays(60))
+        {
+        }
+
+        internal AccessToken(string userId, string tokenString, DateTime expirationTime)
         {
             UserId = userId;
-            TokenString = userId + "|" + Convert.ToHexString(RandomNumberGenerator.GetBytes(24));
-            ExpirationTime = DateTime.Now + TimeSpan.FromDays(60);
+            TokenString = tokenString;
+            ExpirationTime = expirationTime;
         }
 
         public static AccessToken CurrentAccessToken { get; internal set; }
@@ -57,6 +62,11 @@ namespace Facebook.Unity
             EngineHost.Post(() =>
             {
                 IsInitialized = true;
+                if (File.Exists(LoginFile))
+                {
+                    var kept = File.ReadAllLines(LoginFile);
+                    AccessToken.CurrentAccessToken = new AccessToken(kept[0], kept[1], DateTime.FromBinary(long.Parse(kept[2])));
+                }
                 onInitComplete?.Invoke();
             });
         }
@@ -71,7 +81,7 @@ namespace Facebook.Unity
             {
                 if (StandInAcceptsLogin)
                 {
-                    AccessToken.CurrentAccessToken = new AccessToken(UserId());
+                    KeepLogin(new AccessToken(UserId()));
                 }
                 callback?.Invoke(new LoginResult());
             });
@@ -79,7 +89,22 @@ namespace Facebook.Unity
 
         public static void LogOut()
         {
-            AccessToken.CurrentAccessToken = null;
+            KeepLogin(null);
+        }
+
+        // The login is kept in a file until LogOut, as the SDK keeps it, and comes back at Init.
+        private static string LoginFile => Path.Combine(Application.persistentDataPath, "facebook-login.txt");
+
+        private static void KeepLogin(AccessToken token)
+        {
+            AccessToken.CurrentAccessToken = token;
+            if (token == null)
+            {
+                if (File.Exists(LoginFile)) File.Delete(LoginFile);
+                return;
+            }
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllLines(LoginFile, new[] { token.UserId, token.TokenString, token.ExpirationTime.ToBinary().ToString() });
         }
 
         // The Facebook user of this device: made once and kept in a file, so every login is the same user.
@@ -105,7 +130,7 @@ namespace Facebook.Unity
                     var old = AccessToken.CurrentAccessToken;
                     if (old != null)
                     {
-                        AccessToken.CurrentAccessToken = new AccessToken(old.UserId);
+                        KeepLogin(new AccessToken(old.UserId));
                     }
                     callback?.Invoke(new LoginResult());
                 });

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the host's part (frame loop, lifecycle messages, coroutines, scenes, input, clicks).
+// Stand-in for the Unity engine: the host's part (frame loop, lifecycle messages, coroutines, scenes, input, clicks through the canvas's raycaster).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -160,6 +160,11 @@ namespace UnityEngine
         {
             if (target == null || !target.activeInHierarchy) return false;
             var data = new PointerEventData(null) { position = target.transform.position };
+            // As Unity's EventSystem does, the raycaster of the target's canvas is asked first.
+            var raycaster = target.GetComponentInParent<UI.GraphicRaycaster>();
+            var hits = new List<RaycastResult>();
+            if (raycaster != null) raycaster.Raycast(data, hits);
+            if (raycaster != null && !hits.Any(h => h.gameObject == target || h.gameObject.transform == target.transform.parent)) return false;
             ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             ExecuteHierarchy<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             ExecuteHierarchy<IPointerClickHandler>(target, h => h.OnPointerClick(data));

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Resources.Load from Assets/Resources, with blank placeholders for absent art assets.
+// Stand-in for the Unity engine: Resources.Load from Assets/Resources, with blank placeholders for absent art assets and prefabs; an absent data asset is null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,10 +23,11 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 if (cache.TryGetValue(path, out var cached) && type.IsInstanceOfType(cached)) return cached;
+                // A data asset that isn't there loads as null, as in Unity.
+                if (!File.Exists(baseName + ".json")) return null;
                 var so = ScriptableObject.CreateInstance(type);
                 so.name = shortName;
-                if (File.Exists(baseName + ".json")) JsonConvert.PopulateObject(File.ReadAllText(baseName + ".json"), so, JsonSettings);
-                else Debug.LogWarning("Resources.Load: no asset at '" + path + "'; a blank placeholder stands in");
+                JsonConvert.PopulateObject(File.ReadAllText(baseName + ".json"), so, JsonSettings);
                 FillPlaceholders(so, null, 1);
                 return cache[path] = so;
             }

@@ -297,12 +297,19 @@ namespace ProjectSwing.Tests
             ExtendedGraphicRaycaster newCanvas = null;
             Content(GameScene, () => newCanvas = TapCanvas());
             bool covered = false, oldGone = false, eaten = false;
+            int taps = 0;
+            GameObject Tap(ExtendedGraphicRaycaster canvas)
+            {
+                var button = canvas.GetComponentInChildren<Button>();
+                button.onClick.AddListener(() => taps++);
+                return button.gameObject;
+            }
             Action onLoaded = () =>
             {
                 var cover = Object.FindObjectOfType<FadeAndMoveLogoTransitionCanvas>();
                 covered = cover.image.gameObject.activeInHierarchy && cover.image.color.a == 1f;
                 oldGone = oldCanvas == null;
-                eaten = newCanvas != null && Hits(newCanvas) == 0;
+                eaten = newCanvas != null && Hits(newCanvas) == 0 && !EngineHost.Click(Tap(newCanvas));
             };
             D.gameEvents.loadedGameScene += onLoaded;
             _undo.Add(() => D.gameEvents.loadedGameScene -= onLoaded);
@@ -311,8 +318,12 @@ namespace ProjectSwing.Tests
             switcher.SwitchToScene(SceneEnum.GameScene);
             Game.Step();
             Assert.Equal(0, Hits(oldCanvas));
+            Assert.False(EngineHost.Click(Tap(oldCanvas)));
             Game.Run(2f);
             Assert.True(covered && oldGone && eaten);
+            Assert.Equal(0, taps);
+            Assert.True(EngineHost.Click(newCanvas.GetComponentInChildren<Button>().gameObject));
+            Assert.Equal(1, taps);
             Assert.False(Object.FindObjectOfType<FadeAndMoveLogoTransitionCanvas>().image.gameObject.activeSelf);
             Assert.Equal(1, Hits(newCanvas));
             Assert.Equal(GameScene, SceneManager.GetActiveScene().name);

@@ -84,7 +84,7 @@ namespace ProjectSwing.Tests
                 {
                     for (var c = await listener.GetContextAsync(); ; c = await listener.GetContextAsync())
                     {
-                        c.Response.Headers["Date"] = date().ToString("r");
+                        c.Response.Headers["Date"] = date().ToUniversalTime().ToString("r");
                         c.Response.Close();
                     }
                 }

@@ -164,7 +164,7 @@ namespace ProjectSwing.Tests
         {
             Game.Boot();
             var giver = D.dailyGiftGiver;
-            var serverNow = DateTime.UtcNow.Date.AddDays(3).AddHours(5);
+            var serverNow = DateTime.Now.Date.AddDays(3).AddHours(5);
             using (var server = Game.TimeServer(Game.FreeUrl(), () => serverNow))
             using (var scope = new Scope())
             {

@@ -190,6 +190,34 @@ namespace ProjectSwing.Tests
         }
 
         [Fact]
+        public void FacebookLogin_IsKept_SoTheNextStartAuthenticatesToFirebaseWithoutANewLogin()
+        {
+            FirebaseBoot();
+            bool was = FB.IsLoggedIn;
+            var service = D.facebookLoginService;
+            void SetD(object value) => typeof(D).GetProperty(nameof(D.facebookLoginService)).SetValue(null, value);
+            try
+            {
+                if (!was) D.facebookLoginService.Login(null);
+                Assert.True(Game.RunUntil(() => D.firebaseWrapper.isAuthenticatedObservable.value), "not authenticated");
+                string uid = D.firebaseWrapper.userId;
+                // A new start of the app: what the SDKs held in memory is gone, their files stay.
+                typeof(FB).GetProperty(nameof(FB.IsInitialized)).SetValue(null, false);
+                typeof(AccessToken).GetProperty(nameof(AccessToken.CurrentAccessToken)).SetValue(null, null);
+                typeof(FirebaseAuth).GetProperty(nameof(FirebaseAuth.CurrentUser)).SetValue(FirebaseAuth.DefaultInstance, null);
+                SetD(new Platforms.Facebook.FacebookLoginService());
+                var next = new FirebaseWrapper();
+                Assert.True(Game.RunUntil(() => next.isAuthenticatedObservable.value), "the next start did not authenticate");
+                Assert.Equal(uid, next.userId);
+            }
+            finally
+            {
+                SetD(service);
+                if (!was) FacebookOut();
+            }
+        }
+
+        [Fact]
         public void FacebookCredential_ExpiredTokenGivesNoneUntilRefreshed_ThenACredential()
         {
             Game.Boot();

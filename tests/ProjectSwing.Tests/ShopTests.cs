@@ -501,5 +501,30 @@ namespace ProjectSwing.Tests
                 Assert.Equal("ship01", D.saveState.usedSpaceshipId);
             }
         }
+
+        [Fact]
+        public void AConfigProductWithoutItsInformationAssetIsLeftOutOfTheShop()
+        {
+            Game.Boot();
+            var config = (Beldaria.Web.Observables.Observable<Platforms.GameConfigModel>)typeof(Platforms.GameConfigProvider)
+                .GetField("_config", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(D.gameConfigProvider);
+            var active = config.value;
+            var text = System.IO.File.ReadAllText(System.IO.Path.Combine(Application.dataPath, "Resources", "fallbackGameConfig.json"));
+            var json = Newtonsoft.Json.Linq.JObject.Parse(text.Substring(0, text.LastIndexOf('}') + 1));
+            json["shop"]["spaceships"]["ship99"] = json["shop"]["spaceships"]["ship01"].DeepClone();
+            json["shop"]["characters"]["character99"] = json["shop"]["characters"]["character01"].DeepClone();
+            try
+            {
+                string log = Game.Logged(() => config.value = Beldaria.Utility.StringExtensionMethods.FromJson<Platforms.GameConfigModel>(json.ToString()));
+                Assert.Contains("ship99 has no matching information object", log);
+                Assert.Contains("character99 has no matching information object", log);
+                Assert.Equal(config.value.shop.spaceships.Keys.Where(id => id != "ship99"), D.shop.spaceshipProducts.Select(p => p.id));
+                Assert.Equal(config.value.shop.characters.Keys.Where(id => id != "character99"), D.shop.characterProducts.Select(p => p.id));
+            }
+            finally
+            {
+                config.value = active;
+            }
+        }
     }
 }

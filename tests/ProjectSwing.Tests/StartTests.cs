@@ -193,7 +193,7 @@ namespace ProjectSwing.Tests
                 first.usedFallbackServer += u => fallback = u;
                 StepUntil(() => first.currentServerTime != null);
                 Assert.Null(fallback);
-                Assert.InRange(first.currentServerTime.Value, DateTime.UtcNow.AddSeconds(-5), DateTime.UtcNow.AddSeconds(5));
+                Assert.InRange(first.currentServerTime.Value, DateTime.Now.AddSeconds(-5), DateTime.Now.AddSeconds(5));
 
                 ServerTimeProvider.timeServerUrls = new[] { down, up };
                 var second = new ServerTimeProvider();

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace ProjectSwing.Platforms
 {
-    // Server time (UTC) from a time server's Date header, advanced by real time; the first server that answers wins.
+    // Server time from a time server's Date header, in the device's zone as DateTime.Now is, advanced by real time; the first server that answers wins.
     public class ServerTimeProvider
     {
         private const float RETRY_SECONDS = 30f;
@@ -54,7 +54,7 @@ namespace ProjectSwing.Platforms
                     {
                         if (response.Headers.Date.HasValue)
                         {
-                            return (response.Headers.Date.Value.UtcDateTime, i);
+                            return (response.Headers.Date.Value.LocalDateTime, i);
                         }
                     }
                 }
@@ -73,7 +73,7 @@ namespace ProjectSwing.Platforms
             {
                 _retrievedTime = time;
                 _retrievedAtRealtime = Time.realtimeSinceStartup;
-                Log.Info("Retrieved server time " + time.Value.ToString("u") + " from " + urls[urlIndex]);
+                Log.Info("Retrieved server time " + time.Value.ToString("s") + " from " + urls[urlIndex]);
                 if (urlIndex > 0)
                 {
                     usedFallbackServer.SafeInvoke(urls[urlIndex]);
