@@ -162,9 +162,12 @@ namespace UnityEngine
             var data = new PointerEventData(null) { position = target.transform.position };
             // As Unity's EventSystem does, the raycaster of the target's canvas is asked first.
             var raycaster = target.GetComponentInParent<UI.GraphicRaycaster>();
-            var hits = new List<RaycastResult>();
-            if (raycaster != null) raycaster.Raycast(data, hits);
-            if (raycaster != null && !hits.Any(h => h.gameObject == target || h.gameObject.transform == target.transform.parent)) return false;
+            if (raycaster != null)
+            {
+                var hits = new List<RaycastResult>();
+                raycaster.Raycast(data, hits);
+                if (!hits.Any(h => h.gameObject == target || h.gameObject.transform == target.transform.parent)) return false;
+            }
             ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             ExecuteHierarchy<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             ExecuteHierarchy<IPointerClickHandler>(target, h => h.OnPointerClick(data));

@@ -316,8 +316,7 @@ namespace ProjectSwing.Tests
             try
             {
                 Game.Step();
-                EngineHost.SendTrigger("OnTriggerEnter2D", collector.gameObject, coin.GetComponent<Collider2D>());
-                Game.Step();
+                Touch(collector, coin);
                 Assert.True(coin == null);
                 Assert.Equal(score + 5, D.roundProgressTracker.score);
                 Assert.Equal(coins + 1, D.saveState.coins);
@@ -325,8 +324,7 @@ namespace ProjectSwing.Tests
 
                 player.LoseLife(DeathSource.Spikes);
                 Assert.True(player.isDead);
-                EngineHost.SendTrigger("OnTriggerEnter2D", collector.gameObject, second.GetComponent<Collider2D>());
-                Game.Step();
+                Touch(collector, second);
                 Assert.False(second == null);
                 Assert.Equal(coins + 1, D.saveState.coins);
                 Assert.Equal(score + 5, D.roundProgressTracker.score);
