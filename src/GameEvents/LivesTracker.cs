@@ -24,8 +24,7 @@ namespace GameEvents
 
         public LivesTracker()
         {
-            // The ManyLives debug setting gives 1000 lives, but only until the next game scene
-            // load, which resets the count to PLAYER_START_LIVES.
+            // The ManyLives debug setting gives 1000 lives, here and at every game scene load.
             livesLeft = DebugSettings.IsEnabled(DebugSetting.ManyLives) ? 1000 : PLAYER_START_LIVES;
             
             // reset lives after going back to main menu
@@ -53,7 +52,7 @@ namespace GameEvents
 
         private void OnLoadedGameScene()
         {
-            livesLeft = PLAYER_START_LIVES;
+            livesLeft = DebugSettings.IsEnabled(DebugSetting.ManyLives) ? 1000 : PLAYER_START_LIVES;
             changedLivesLeft.SafeInvoke();
         }
 

@@ -12,6 +12,7 @@ using Beldaria.Utility;
 using Beldaria.Web.Observables;
 using ProjectSwing.Gifts.UI;
 using ProjectSwing.Player;
+using RenveVex.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -107,6 +108,23 @@ namespace ProjectSwing.Tests
                 Game.Run(0.6f);
                 Assert.Equal(Vector3.one * 3f, ship.transform.localScale);
                 Assert.Equal(1f, slow);
+
+                var arm = new GameObject("arm").transform;
+                arm.SetParent(ship.transform, false);
+                ship.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
+                new LocalRotationTween().WithTarget(arm).From(Quaternion.identity).To(Quaternion.Euler(0f, 0f, 45f)).InDuration(0.2f).Run();
+                var swing = 0f;
+                var toggle = new BackAndForthTween(new ActionTween().WithTarget(v => swing = v).From(0f).To(1f).InDuration(0.2f));
+                toggle.RunForward();
+                Game.Run(0.3f);
+                Assert.True(Vector3.Distance(new Vector3(0.70711f, 0.70711f, 0f), arm.localRotation * Vector3.right) < 1e-4f);
+                toggle.RunBackwards();
+                Game.Run(0.3f);
+                Assert.Equal(0f, swing, 4);
+                toggle.Stop();
+                toggle.RunForward();
+                Game.Run(0.3f);
+                Assert.Equal(1f, swing, 4);
             }
             finally
             {

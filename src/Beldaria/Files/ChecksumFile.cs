@@ -31,9 +31,9 @@ namespace Beldaria.Files
 
             if (_useResources)
             {
-                // Resources.Load takes only the file name without extension, so any folders and
-                // the extension in path are dropped here.
-                var textAsset = Resources.Load<TextAsset>(Path.GetFileNameWithoutExtension(path));
+                // Resources.Load takes the path under Resources without its extension, so only the
+                // extension is dropped here.
+                var textAsset = Resources.Load<TextAsset>(Path.ChangeExtension(path, null));
                 if (textAsset == null)
                 {
                     throw new FileNotFoundException("Could not find file with Resources.Load!");
@@ -69,7 +69,7 @@ namespace Beldaria.Files
         public void WriteAllText(string data)
         {
             // Resource writes go under the project's Resources folder, where the read path looks
-            // them up by file name.
+            // them up by the same path.
             var finalPath = _useResources ? Application.dataPath + "/Resources/" + path : path;
             if (_useResources)
             {

@@ -29,7 +29,8 @@ namespace RenveVex.Tweening
             {
                 if (_currentCoroutine == null)
                 {
-                    return Mathf.Approximately(_currentT, 0);
+                    // A reversed run counts t from the end, so it is at the start when t is 1.
+                    return Mathf.Approximately(_currentT, _easingWasReversed ? 1 : 0);
                 }
                 return _easingWasReversed;
             }
