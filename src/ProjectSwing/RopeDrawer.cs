@@ -39,7 +39,7 @@ namespace ProjectSwing
         public int steps
         {
             get { return _steps; }   // minimum number of steps is 2
-            set { _steps = Mathf.Max(2, value); }
+            set { _steps = Mathf.Max(2, value); _points = new Vector3[_steps]; }
         }
 
         // mid point of of the rope curve (for when you want to play a sound or something)
@@ -71,8 +71,7 @@ namespace ProjectSwing
 
         private void Awake()
         {
-            // _points is sized from _steps here, so a later change to steps can overrun it or
-            // leave it short.
+            // _points is sized from _steps here and again whenever steps is set.
             _points = new Vector3[_steps];
              _lineRenderer = GetComponent<LineRenderer>();
 

@@ -435,9 +435,10 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopCoroutine(Coroutine c)
+        // As in Unity, a behaviour stops only the coroutines it started.
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine c)
         {
-            if (c != null) c.done = true;
+            if (c != null && c.owner == (object)owner) c.done = true;
         }
 
         internal static void StopCoroutines(MonoBehaviour owner)

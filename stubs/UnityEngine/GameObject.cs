@@ -203,7 +203,7 @@ namespace UnityEngine
             return EngineHost.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutine(routine);
+        public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutine(this, routine);
         public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
     }
 }

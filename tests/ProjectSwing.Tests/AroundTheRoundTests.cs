@@ -437,7 +437,7 @@ namespace ProjectSwing.Tests
         }
 
         [Fact]
-        public void TheFirstRoundRunsTheTutorialThroughItsPhases()
+        public void TheFirstRoundRunsTheTutorialThroughItsPhasesAndARepeatedTutorialRunsThemAgain()
         {
             Begin(false);
             var input = Touch();
@@ -474,43 +474,50 @@ namespace ProjectSwing.Tests
             Assert.InRange(cam.transform.position.x, zoomedIn, held - 0.01f);
             Assert.InRange(player.transform.position.y, 0f, 0.5f);
 
-            At(1, 0);
-            Hold(true, 3);
-            Assert.Equal(Phase.FirstSlowdown, tutorial.currentPhase);
-            Assert.InRange(Time.timeScale, 0.1f, 0.5f);
-            At(2, 0.6f, 2);
-            Assert.Equal(0f, Time.timeScale);
-            Hold(false, 2);
-            Assert.Equal(Phase.FirstFly, tutorial.currentPhase);
-            Assert.True(tutorial.dontConnect);
-            Assert.Equal(TutorialTime.TUTORIAL_TIME_SCALE, Time.timeScale);
-
-            At(0, 7, 2);
-            Assert.InRange(Time.timeScale, 0.3f, 0.79f);
-            Hold(true);
-            Hold(false);
-            Assert.Equal(Phase.FirstFly, tutorial.currentPhase);
-            Game.Run(0.4f);
-            Hold(true);
-            Assert.Equal(Phase.SecondRotation, tutorial.currentPhase);
-            Hold(false);
-            Assert.Equal(1f, Time.timeScale);
-
-            for (int i = 0; i <= 18 && tutorial.currentPhase == Phase.SecondRotation; i++)
+            // The phases after the first rotation, from a held touch beside the first point.
+            void Phases()
             {
-                var angle = (i * 21f - 90f) * Mathf.Deg2Rad;
-                var p = points[1] + new Vector3(Mathf.Cos(angle), Mathf.Sin(angle)) * 2f;
-                body.velocity = points[2] - p;
-                At(p.x, p.y);
-                Assert.True(i < 15 == (tutorial.currentPhase == Phase.SecondRotation));
+                At(1, 0);
+                Hold(true, 3);
+                Assert.Equal(Phase.FirstSlowdown, tutorial.currentPhase);
+                Assert.InRange(Time.timeScale, 0.1f, 0.5f);
+                At(2, 0.6f, 2);
+                Assert.Equal(0f, Time.timeScale);
+                Hold(false, 2);
+                Assert.Equal(Phase.FirstFly, tutorial.currentPhase);
+                Assert.True(tutorial.dontConnect);
+                Assert.Equal(TutorialTime.TUTORIAL_TIME_SCALE, Time.timeScale);
+
+                At(0, 7, 2);
+                Assert.InRange(Time.timeScale, 0.3f, 0.79f);
+                Hold(true);
+                Hold(false);
+                Assert.Equal(Phase.FirstFly, tutorial.currentPhase);
+                Game.Run(0.4f);
+                Hold(true);
+                Assert.Equal(Phase.SecondRotation, tutorial.currentPhase);
+                Hold(false);
+                Assert.Equal(1f, Time.timeScale);
+
+                for (int i = 0; i <= 18 && tutorial.currentPhase == Phase.SecondRotation; i++)
+                {
+                    var angle = (i * 21f - 90f) * Mathf.Deg2Rad;
+                    var p = points[1] + new Vector3(Mathf.Cos(angle), Mathf.Sin(angle)) * 2f;
+                    body.velocity = points[2] - p;
+                    At(p.x, p.y);
+                    Assert.True(i < 15 == (tutorial.currentPhase == Phase.SecondRotation));
+                }
+                Assert.Equal(Phase.LastSlowdown, tutorial.currentPhase);
+                var toThird = (Vector2)(points[2] - player.transform.position);
+                Game.Step(2);
+                Assert.Equal(Phase.LastSlowdown, tutorial.currentPhase);
+                Assert.InRange(Time.timeScale, 0.06f, 0.79f);
+                body.velocity = (Vector2)(Quaternion.Euler(0, 0, 15) * toThird);
+                Game.Step();
+                Assert.Equal(Phase.Free, tutorial.currentPhase);
             }
-            Assert.Equal(Phase.LastSlowdown, tutorial.currentPhase);
-            var toThird = (Vector2)(points[2] - player.transform.position);
-            Game.Step(2);
-            Assert.InRange(Time.timeScale, 0.06f, 0.79f);
-            body.velocity = (Vector2)(Quaternion.Euler(0, 0, 15) * toThird);
-            Game.Step();
-            Assert.Equal(Phase.Free, tutorial.currentPhase);
+
+            Phases();
             Game.Run(4.2f);
             Assert.Equal(1f, Time.timeScale);
 
@@ -519,6 +526,15 @@ namespace ProjectSwing.Tests
             Assert.False(LocalSettings.completedTutorial);
             D.gameEvents.InvokeSegmentCompleted(new SegmentEventData { position = 1 });
             Assert.True(LocalSettings.completedTutorial && !tutorial.isRunningTutorial);
+
+            // A second tutorial in the same session takes the loop around the second point again.
+            LocalSettings.completedTutorial = false;
+            NewRound();
+            At(-2, 0);
+            Hold(true);
+            Assert.Equal(Phase.FirstRotation, tutorial.currentPhase);
+            Hold(false, 2);
+            Phases();
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Beldaria.Audio;
 using ProjectSwing.CameraControl;
+using ProjectSwing.Effects;
 using ProjectSwing.Enemies;
 using ProjectSwing.Enemies.EnemyBehaviours;
 using ProjectSwing.Platforms;
@@ -264,14 +265,19 @@ namespace ProjectSwing.Tests
                 cereal.transform.position = new Vector3(3f, 10f, 0f);
                 var deaths = new List<DeathSource>();
                 Action<DeathSource> onLost = deaths.Add;
+                int took = 0;
+                Action onTook = () => took++;
                 D.gameEvents.playerLostALife += onLost;
-                scene.undo = () => { D.gameEvents.playerLostALife -= onLost; };
+                D.gameEvents.tookCereal += onTook;
+                scene.undo = () => { D.gameEvents.playerLostALife -= onLost; D.gameEvents.tookCereal -= onTook; };
                 Play(scene);
                 Game.Run(1f);
                 Assert.Equal(State.Idle, StateOf(enemy));
 
                 EngineHost.SendTrigger("OnTriggerEnter2D", cereal, player.GetComponent<Collider2D>());
-                Assert.Equal(20f, player.rope.maxRange);
+                Game.Step();
+                EngineHost.SendTrigger("OnTriggerEnter2D", cereal, player.GetComponent<Collider2D>());
+                Assert.Equal((20f, 1), (player.rope.maxRange, took));
                 RunUntil(() => StateOf(enemy) != State.Idle, 2f);
                 Assert.Equal(State.Pursuing, StateOf(enemy));
                 RunUntil(() => StateOf(enemy) == State.Aiming, 3f);
@@ -350,6 +356,17 @@ namespace ProjectSwing.Tests
                 RunUntil(() => enemy.gameObject.activeSelf, 3f);
                 Game.Step();
                 Assert.Equal((State.Pursuing, new Vector3(5f, 0f, 0f)), (StateOf(enemy), enemy.transform.position));
+
+                body.velocity = new Vector2(8f, 0f);
+                Collide(player, 20f, 2);
+                Collide(wall, 70f, 3);
+                Assert.Equal((State.Hidden, false), (StateOf(enemy), enemy.gameObject.activeSelf));
+                D.gameEvents.InvokePlayerLostALife(DeathSource.Lava);
+                NewRound(true);
+                EngineHost.PressKey(KeyCode.Space, Game.Frame);
+                Assert.Equal(Playing, D.gameState.currentState);
+                Game.Run(11f);
+                Assert.False(enemy.gameObject.activeSelf);
             }
         }
 
@@ -461,7 +478,8 @@ namespace ProjectSwing.Tests
                 var player = Player(scene, new Vector3(0f, 10f, 0f));
                 var spike = Solid(scene, "Spikes", Vector3.zero, "Spikes", typeof(Spike));
                 var camera = MainCamera(scene);
-                Set(camera.gameObject.AddComponent<CameraMovement>(), "_backgroundCamera", Make("BackgroundCamera", camera.gameObject, typeof(Camera)).GetComponent<Camera>());
+                var movement = camera.gameObject.AddComponent<CameraMovement>();
+                Set(movement, "_backgroundCamera", Make("BackgroundCamera", camera.gameObject, typeof(Camera)).GetComponent<Camera>());
                 Play(scene);
                 void After(float seconds, float playerY, float low, float high)
                 {
@@ -475,6 +493,61 @@ namespace ProjectSwing.Tests
                 After(1.5f, -30f, -10.01f, -9.99f);
                 Hit(player, spike);
                 After(0.5f, 30f, -10.01f, -9.99f);
+
+                var shaker = Get<Shaker>(movement, "_shaker");
+                shaker.Shake(1f, 1f, 1f);
+                Game.Step();
+                shaker.StopShake();
+                camera.transform.position = new Vector3(0f, 50f, -10f);
+                shaker.StopShake();
+                Assert.Equal((false, 50f), (shaker.isShaking, camera.transform.position.y));
+            }
+        }
+
+        [Fact]
+        public void TheSkyGradientBlendsTheBandsAroundTheCameraEvenWhenItStartsAboveTheFirst()
+        {
+            using (var scene = new Scene())
+            {
+                MainCamera(scene).transform.position = new Vector3(0f, 1500f, -10f);
+                var colorer = scene.Root("Gradients", typeof(GradientColorer)).GetComponent<GradientColorer>();
+                var type = typeof(GradientColorer).GetNestedType("Gradient", BindingFlags.NonPublic);
+                var gradients = Array.CreateInstance(type, 2);
+                for (int i = 0; i < 2; i++)
+                {
+                    var gradient = Activator.CreateInstance(type);
+                    type.GetField("bottomColor").SetValue(gradient, i == 0 ? Color.red : Color.blue);
+                    gradients.SetValue(gradient, i);
+                }
+                Set(colorer, "_gradients", gradients);
+                var reset = (Action)Delegate.CreateDelegate(typeof(Action), colorer, "Reset");
+                scene.undo = () => D.gameEvents.loadedGameScene -= reset;
+                scene.Start();
+                Game.Step();
+
+                var bottom = Get<Color>(colorer, "_bottomColor");
+                Assert.Equal((0.5f, 0f, 0.5f), (bottom.r, bottom.g, bottom.b));
+            }
+        }
+
+        [Fact]
+        public void ALaterEnemyIsPushedAwayFromACloseOneButNotFromOneOnItsOwnSpot()
+        {
+            using (var scene = new Scene())
+            {
+                AvoidOtherEnemies Enemy(float x)
+                {
+                    var enemy = scene.Root("Enemy", typeof(Rigidbody2D), typeof(AvoidOtherEnemies));
+                    enemy.transform.position = new Vector3(x, 0f, 0f);
+                    return enemy.GetComponent<AvoidOtherEnemies>();
+                }
+                var (first, second, third) = (Enemy(0f), Enemy(3f), Enemy(3f));
+                scene.Start();
+                foreach (var enemy in new[] { first, second, third }) enemy.Move();
+
+                Assert.Equal(Vector2.zero, first.GetComponent<Rigidbody2D>().velocity);
+                Assert.True(second.GetComponent<Rigidbody2D>().velocity.x > 0f);
+                Assert.Equal(second.GetComponent<Rigidbody2D>().velocity, third.GetComponent<Rigidbody2D>().velocity);
             }
         }
 

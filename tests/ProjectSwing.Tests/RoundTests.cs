@@ -514,6 +514,8 @@ namespace ProjectSwing.Tests
             var farther = Game.Add<ConnectionPoint>("Point");
             farther.transform.position = new Vector3(0, 12);
             var body = player.GetComponent<Rigidbody2D>();
+            RopeDrawer drawer = null;
+            PlayerRopeIndicator indicator = null;
             try
             {
                 EngineHost.SetKey(KeyCode.Space, true);
@@ -543,11 +545,21 @@ namespace ProjectSwing.Tests
                 Assert.Equal(1, probe.detached);
                 Assert.Null(player.GetComponent<HingeJoint2D>());
                 Assert.Null(player.rope.GetComponent<HingeJoint2D>());
+
+                drawer = Game.Add<LineRenderer>("Drawer").gameObject.AddComponent<RopeDrawer>();
+                drawer.steps = 10;
+                drawer.SetAnchors(Vector3.zero, new Vector3(4, 2));
+                Assert.Equal((10, 4f), (drawer.Points().Length, drawer.Points()[9].x));
+                indicator = Game.Add<PlayerRopeIndicator>("Indicator");
+                indicator.transform.position = new Vector3(0, 0, -1);
+                indicator.SetTarget(near.transform);
+                Game.Step();
+                Assert.Equal(new Vector3(3, 9, -1), indicator.transform.position);
             }
             finally
             {
                 EngineHost.SetKey(KeyCode.Space, false);
-                Destroy(player, input, near, farther);
+                Destroy(player, input, near, farther, drawer, indicator);
                 Restart(completed);
             }
         }

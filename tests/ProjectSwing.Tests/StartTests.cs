@@ -136,14 +136,19 @@ namespace ProjectSwing.Tests
                 updaters.Add(u);
                 return u;
             }
+            var fish = new GameObject("Fish").AddComponent<FishIdle>();
             try
             {
+                Game.Run(0.5f);
+                Assert.Equal(0f, Time.timeScale);
+                Assert.NotEqual(Vector3.zero, fish.transform.localPosition);
                 D.gameEvents.InvokePlayerInputHappened();
                 var tutorial = Add(TimeManager.TUTORIAL_TIME_PRIORITY, 0.8f);
                 Add(TimeManager.TUTORIAL_TIME_PRIORITY, 0.3f);
                 D.slowMotion.TriggerSlowMotion();
                 Game.Step(2);
                 Assert.Equal(0.8f, Time.timeScale);
+                Assert.Equal(Time.deltaTime, GamebasedTime.GetDeltaTime());
 
                 tutorial.isActive = false;
                 Game.Step();
@@ -164,6 +169,7 @@ namespace ProjectSwing.Tests
             }
             finally
             {
+                UnityEngine.Object.Destroy(fish.gameObject);
                 updaters.ForEach(u => D.timeManager.RemoveUpdater(u));
                 Restart(completed);
             }

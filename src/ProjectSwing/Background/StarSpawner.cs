@@ -87,8 +87,7 @@ namespace ProjectSwing.Background
         {
             var camTop = _camera.transform.position.y + _camera.orthographicSize + _spawnMargin;
 
-            // Stars are placed in rising Y order. CleanupStars depends on this order to trim from
-            // the front of the list.
+            // Stars are placed in rising Y order; parallax may later change that order.
             while (camTop > _nextSpawnPos)
             {
                 var pos = new Vector3(Random.Range(-_maxX, _maxX), _nextSpawnPos, _zPos);
@@ -212,23 +211,14 @@ namespace ProjectSwing.Background
         }
 
         /// <summary>
-        /// Removes stars from the front while they are more than CLEAN_UP_DIST below the camera,
-        /// and stops at the first closer star.
+        /// Removes every star more than CLEAN_UP_DIST below the camera, wherever it stands in the
+        /// list, since parallax can move a star past the ones spawned after it.
         /// </summary>
         private void CleanupStars()
         {
-            var count = 0;
             var camPos = _camera.transform.position.y;
             
-            for (var i = 0; i < _allStars.Count; i++)
-            {
-                if (camPos - _allStars[i].y > CLEAN_UP_DIST) 
-                    count++;
-                else 
-                    break;
-            }
-            
-            _allStars.RemoveRange(0, count);
+            _allStars.RemoveAll(star => camPos - star.y > CLEAN_UP_DIST);
         }
     }
 }

@@ -72,6 +72,8 @@ namespace ProjectSwing.CameraControl
             }
             else
             {
+                // Back to following, the background camera returns to its own place.
+                _backgroundCamera.transform.localPosition = Vector3.zero;
                 HandleRegularCamera();
             }
         }

@@ -57,6 +57,7 @@ namespace ProjectSwing.CameraControl
             {
                 _target.position = _startPos;
                 CoroutineRunner.Stop(_shakeCoroutine);
+                isShaking = false;
             }
         }
 

@@ -95,7 +95,7 @@ namespace ProjectSwing.Effects
             while (_chosenGradients.Count <= index)
             {
                 int gradientIndex;
-                if (index == 0)
+                if (_chosenGradients.Count == 0)
                 {
                     gradientIndex = UnityEngine.Random.Range(0, _gradients.Length);
                 }

@@ -12,15 +12,17 @@ namespace ProjectSwing.Enemies
 
         private const float DISAPPEAR_DURATION = 2f;
 
+        private bool _taken;
+
         private void OnTriggerEnter2D(Collider2D other)
         {
             var player = other.GetComponentInParent<PlayerMain>();
-            if (player != null)
+            if (player != null && !_taken)
             {
+                _taken = true;
                 // Parents to the player so the box follows while shrinking to the player's centre.
                 transform.parent = player.transform;
-                // Fired once the box is taken; a second trigger before it is destroyed would fire
-                // it again.
+                // Fired once, when the box is taken; later triggers while it disappears are ignored.
                 D.gameEvents.InvokeTookCereal();
 
                 new LocalPosTween()

@@ -79,7 +79,8 @@ namespace ProjectSwing.PolygonTool
             var node = nodes[index];
             node.smooth = true;
 
-            Vector3 outwards = node.position - transform.position;
+            // Node positions are local, so the object's origin is the local zero.
+            Vector3 outwards = node.position;
             Vector3 axis = Vector3.Cross(Vector3.forward, outwards);
             axis.z = 0;
 

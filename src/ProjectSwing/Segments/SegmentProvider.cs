@@ -140,7 +140,8 @@ namespace ProjectSwing.Segments
 		{
 			_mirroredSegmentParent = CreateSegmentParent(MIRRORED_SEGMENT_PARENT_NAME);
 
-			int id = 0;
+			// Ids start at 1, since the first segment keeps the default id 0.
+			int id = 1;
 			// Union drops duplicates, so a segment in both lists gets one mirror and one id.
 			foreach (Segment normalSegment in _normalSegmentToDifficulty
 				.Select(kvp => kvp.Key)

@@ -78,6 +78,11 @@ namespace ProjectSwing.Tutorial
             _firstConnectionPoint = MiscUtil.FindClosestPointInList(transform.position, connectionPoints);
             _secondConnectionPoint = MiscUtil.FindClosestPointInList(transform.position, connectionPoints.Where(p => p != _firstConnectionPoint));
             _thirdConnectionPoint = MiscUtil.FindClosestPointInList(transform.position, connectionPoints.Where(p => p != _firstConnectionPoint && p != _secondConnectionPoint));
+
+            // A repeated tutorial measures its loop and its last slowdown afresh.
+            _prevDirToConnectionPoint = null;
+            _totalAngleSpun = 0;
+            _angleDifference = float.MaxValue;
         }
 
         protected override void DelayedUpdate()

@@ -135,14 +135,14 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
         {
             var height = transform.position.y;
             // Entry needs 5 units of margin from both camera edges; leaving checks only the raw
-            // top, so the enemy does not flip back and forth.
+            // edges, so the enemy does not flip back and forth.
             return height < CameraUtility.GetCameraTop() - ENTER_AIM_EDGE_DIST && height > CameraUtility.GetCameraBottom() + ENTER_AIM_EDGE_DIST;
         }
 
         private bool ShouldLeaveAim()
         {
             var height = transform.position.y;
-            return height > CameraUtility.GetCameraTop() || height < CameraUtility.GetCameraBottom() + ENTER_AIM_EDGE_DIST;
+            return height > CameraUtility.GetCameraTop() || height < CameraUtility.GetCameraBottom();
         }
     }
 }

@@ -48,15 +48,15 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
             {
                 Vector3 dir = transform.position - enemy.position;
                 float sqrMagnitude = dir.sqrMagnitude;
-                if (sqrMagnitude < ENEMY_PUSH_RADIUS * ENEMY_PUSH_RADIUS)
+                // Two enemies on the same spot have no direction to push along, so they are
+                // skipped.
+                if (sqrMagnitude > 0 && sqrMagnitude < ENEMY_PUSH_RADIUS * ENEMY_PUSH_RADIUS)
                 {
                     float magnitude = Mathf.Sqrt(sqrMagnitude);
                     // The push grows linearly as enemies get closer. At 3 units apart the force is
                     // 4 × the unit direction.
                     float distanceToGo = ENEMY_PUSH_RADIUS - magnitude;
 
-                    // magnitude can be 0 when two enemies share a position, which makes the
-                    // division produce NaN.
                     Vector3 force = dir / magnitude;
                     _rigidbody.AddForce(force * distanceToGo * AVOIDANCE_FACTOR);
                 }

@@ -39,7 +39,7 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
         {
             if (_showAgainCoroutine != null)
             {
-                StopCoroutine(_showAgainCoroutine);
+                Beldaria.Utility.CoroutineRunner.Stop(_showAgainCoroutine);
             }
         }
 

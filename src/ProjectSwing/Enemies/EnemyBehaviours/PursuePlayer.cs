@@ -48,6 +48,11 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
             D.gameEvents.aboutToStartNewRound += OnAboutToStartNewRound;
         }
 
+        private void OnDestroy()
+        {
+            D.gameEvents.aboutToStartNewRound -= OnAboutToStartNewRound;
+        }
+
         private void OnAboutToStartNewRound()
         {
             _enemyCount = 0;
