@@ -345,8 +345,9 @@ namespace ProjectSwing.Tests
             ExtendedGraphicRaycaster.AllowHittingAllObjects();
             Assert.Equal(layer, target.layer);
             Assert.Equal(2, Hits(canvas));
+            ExtendedGraphicRaycaster.OnlyAllowHittingObject(target);
             ExtendedGraphicRaycaster.EatAllInput();
-            Assert.Equal(0, Hits(canvas));
+            Assert.Equal((0, layer), (Hits(canvas), target.layer));
             ExtendedGraphicRaycaster.StopEatingAllInput();
             Assert.Equal(2, Hits(canvas));
         }

@@ -223,7 +223,7 @@ namespace ProjectSwing.Tests
         static int Price(string id) => D.shop.GetProductFromId(id).model.price;
 
         [Fact]
-        public void RemoteConfig_DatabaseConfigWinsAndIsSavedLocally_ConfigWithoutShopIsRefused()
+        public void RemoteConfig_DatabaseConfigWinsAndIsSavedLocally_ConfigWithoutShopOrAFailedReadIsRefused()
         {
             Boot();
             Assert.IsType<Configuration.ReleaseConfig>(D.config);
@@ -251,13 +251,31 @@ namespace ProjectSwing.Tests
                 Write(config.ToString(), "config");
                 string saved = File.ReadAllText(LocalConfigFile);
                 Reconnect(remote);
-                GameConfigModel refused = null;
-                remote.GetConfig(c => refused = c);
+                var answers = new List<GameConfigModel>();
+                remote.GetConfig(answers.Add);
                 Run(12);
-                Assert.Null(refused);
+                Assert.Equal(new GameConfigModel[] { null }, answers);
                 Assert.Same(used, chain.configObservable.value);
                 Assert.Equal(4321, Price("character02"));
                 Assert.Equal(saved, File.ReadAllText(LocalConfigFile));
+
+                var database = (string)typeof(FirebaseDatabase).GetProperty("FilePath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(FirebaseDatabase.DefaultInstance);
+                var stored = File.ReadAllText(database);
+                try
+                {
+                    File.WriteAllText(database, "{");
+                    var log = Game.Logged(() =>
+                    {
+                        remote.GetConfig(answers.Add);
+                        Assert.True(Game.RunUntil(() => answers.Count == 2));
+                    });
+                    Assert.Null(answers[1]);
+                    Assert.Contains("Failed to retrieve value for path", log);
+                }
+                finally
+                {
+                    File.WriteAllText(database, stored);
+                }
             }
             finally
             {

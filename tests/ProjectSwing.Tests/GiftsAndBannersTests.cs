@@ -462,6 +462,16 @@ namespace ProjectSwing.Tests
                     D.gameEvents.InvokeClosedGiftWindow();
                     Game.Run(2);
                     Assert.Equal(new[] { "DailyGiftBanner" }, Shown(shower));
+
+                    D.gameEvents.InvokeLoadedGameScene();
+                    Game.Step();
+                    Assert.Empty(Shown(shower));
+                    D.saveState.coins = 1500;
+                    D.gameEvents.InvokePlayerLostAllLives();
+                    Game.Step(3);
+                    SaveHelper.UseCurrency(D.saveState.coins);
+                    Game.Run(2);
+                    Assert.Equal(new[] { "DailyGiftBanner" }, Shown(shower));
                 }
                 finally
                 {

@@ -43,6 +43,7 @@ namespace ProjectSwing.Sound
 			{
 				loopingSound.Stop();
 			}
+			_loopingSounds.Clear();
 		}
 
 		private IEnumerator PlayCoroutine()

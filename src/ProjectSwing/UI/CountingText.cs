@@ -64,7 +64,8 @@ namespace ProjectSwing.UI
             {
                 capDeltaTime = true,
                 easingMethod = EasingMethods.EaseOutExpo,
-                finishedAction = () => { _currentCounting = null; }
+                // The count action belongs to its count, so a later SetValue does not fire it.
+                finishedAction = () => { _currentCounting = null; _countAction = null; }
             };
 
             _didInit = true;

@@ -90,6 +90,8 @@ namespace ProjectSwing.UI
                 DontDestroyOnLoad(InputEater);
             }
 
+            // A target set before gets its own layer back, so it is eaten like everything else.
+            AllowHittingAllObjects();
             CurrentTarget = InputEater;
         }
 

@@ -30,6 +30,7 @@ namespace ProjectSwing.Gifts.UI {
 			_button.gameObject.SetActive(true);
 
 			// Disabling on click stops a second tap from redeeming twice before the banner hides.
+			_button.onClick.RemoveAllListeners();
 			_button.onClick.AddListener(() => {
 				buttonRectTransform.SetInteractable(false);
 				onClickListener.SafeInvoke();

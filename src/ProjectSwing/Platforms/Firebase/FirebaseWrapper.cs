@@ -205,7 +205,8 @@ namespace ProjectSwing.Platforms.Firebase
             {
                 try
                 {
-                    if(task.IsCompleted)
+                    // A faulted or cancelled read is completed too, but has no result.
+                    if(!task.IsFaulted && !task.IsCanceled)
                     {
                         if(task.Result == null)
                         {
@@ -233,8 +234,9 @@ namespace ProjectSwing.Platforms.Firebase
                 }
                 catch(Exception e)
                 {
-                    // A JSON parse failure is logged only, and neither callback is invoked.
+                    // A JSON parse failure is logged and reported through errorCallback.
                     Log.Error("Exception while reading firebase value: " + path.PrettyPrint() + ": " + e);
+                    D.mainThreadDispatcher.Enqueue(errorCallback);
                 }
             });
 
@@ -249,11 +251,10 @@ namespace ProjectSwing.Platforms.Firebase
 
             var nodeRef = GetNode(path);
 
-            // A faulted task reports false. A cancelled task has no exception and IsCompleted is
-            // true, so it reports true.
+            // A faulted or cancelled task reports false.
             var hasReturned = nodeRef.SetRawJsonValueAsync(json).ContinueWith(task =>
             {
-                if(task.Exception != null)
+                if(task.Exception != null || task.IsCanceled)
                 {
                     Log.Error(task.Exception);
                     onFinished.EnqeueOnMainThread(false);

@@ -48,6 +48,10 @@ namespace ProjectSwing.UI.Banners
             // Providers and cached instances are reset each game scene, and the stack stays hidden
             // until the player loses all lives.
             D.bannerProvider.ResetBanners();
+            foreach (RectTransform instance in _bannerToInstance.Values)
+            {
+                Destroy(instance.gameObject);
+            }
             _currentBanners.Clear();
             _bannerToInstance.Clear();
             gameObject.SetActive(false);
@@ -136,7 +140,9 @@ namespace ProjectSwing.UI.Banners
 
         private void DestroyRemovedBanners(List<Banner> resultingBanners)
         {
-            foreach (Banner toBeDestroyed in _currentBanners.Except(resultingBanners))
+            // Every instance is checked, including one created by a setup cut short before it
+            // became current.
+            foreach (Banner toBeDestroyed in _bannerToInstance.Keys.Except(resultingBanners).ToList())
             {
                 RectTransform instance = _bannerToInstance[toBeDestroyed];
                 _bannerToInstance.Remove(toBeDestroyed);
@@ -148,7 +154,7 @@ namespace ProjectSwing.UI.Banners
         {
             Coroutine lastCoroutine = null;
             
-            foreach (Banner toBeRemoved in _currentBanners.Except(resultingBanners))
+            foreach (Banner toBeRemoved in _bannerToInstance.Keys.Except(resultingBanners))
             {
                 lastCoroutine = FadeBannerOut(toBeRemoved);
             }
@@ -204,6 +210,12 @@ namespace ProjectSwing.UI.Banners
         {
             RectTransform instance = _bannerToInstance[banner];
             instance.gameObject.SetActive(true);
+            // A fade-out cut short by a newer update leaves the banner faded, so it is shown whole.
+            CanvasGroup canvasGroup = instance.GetComponent<CanvasGroup>();
+            if (canvasGroup != null)
+            {
+                canvasGroup.alpha = 1f;
+            }
             float parentHeight = _bannerParent.rect.height;
             float bannerHeight = instance.rect.height;
 
