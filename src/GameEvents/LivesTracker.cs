@@ -24,8 +24,7 @@ namespace GameEvents
 
         public LivesTracker()
         {
-            // The ManyLives debug setting gives 1000 lives, here and at every game scene load.
-            livesLeft = DebugSettings.IsEnabled(DebugSetting.ManyLives) ? 1000 : PLAYER_START_LIVES;
+            livesLeft = startLives;
             
             // reset lives after going back to main menu
             D.gameEvents.loadedGameScene += OnLoadedGameScene;
@@ -39,6 +38,9 @@ namespace GameEvents
         #region properties
 
         public int livesLeft { get; private set; }
+
+        // The ManyLives debug setting gives 1000 lives, at the start and at every game scene load.
+        private static int startLives => DebugSettings.IsEnabled(DebugSetting.ManyLives) ? 1000 : PLAYER_START_LIVES;
         #endregion
 
 
@@ -52,7 +54,7 @@ namespace GameEvents
 
         private void OnLoadedGameScene()
         {
-            livesLeft = DebugSettings.IsEnabled(DebugSetting.ManyLives) ? 1000 : PLAYER_START_LIVES;
+            livesLeft = startLives;
             changedLivesLeft.SafeInvoke();
         }
 
