@@ -111,17 +111,17 @@ namespace ProjectSwing
 
             //since slack is a straight-line thing, we need the distance between the points in a straight line.
             //we also need the horizontal distance between the points.
-            float managedDistance = Vector3.Distance(end, start);
+            float straightDistance = Vector3.Distance(end, start);
             // Horizontal span only: the end point with its y set to the start's y.
-            float unmanagedDistance = Vector3.Distance(new Vector3(end.x, start.y, end.z), start);
+            float horizontalDistance = Vector3.Distance(new Vector3(end.x, start.y, end.z), start);
 
             // A small minimum slack keeps the rope length longer than the chord, so the square
             // root and the log below stay defined.
-            float length = managedDistance + Mathf.Max(slack, 0.0001f);
+            float length = straightDistance + Mathf.Max(slack, 0.0001f);
 
             float xSpan = 0f; //The first anchor x is position 0
             float lowY = start.y; //Low y vector.
-            float xTot = unmanagedDistance; //Total x distance. 
+            float xTot = horizontalDistance; //Total x distance. 
             float highY = end.y; //High y vector
 
             float highXSpan = xTot;
@@ -130,7 +130,7 @@ namespace ProjectSwing
             // so an empty curve is returned instead.
             if (highStart - xSpan == 0) { return emptyCurve; }
             // The target value is sqrt(L^2 - dy^2) / span; sinh(a)/a has to reach this value.
-            float func = Mathf.Sqrt(Mathf.Pow(length, 2) - Mathf.Pow((highY - lowY), 2)) / (highStart - xSpan);
+            float targetRatio = Mathf.Sqrt(Mathf.Pow(length, 2) - Mathf.Pow((highY - lowY), 2)) / (highStart - xSpan);
 
             /* Step-wise search for the a parameter of the catenary curve: we already know everything else but "a",
             *  and there is no closed form solution for finding it. */
@@ -140,9 +140,9 @@ namespace ProjectSwing
 
             bool notInf = false; //If the constant returned infinity, keep going until we find something that works. Infinity destroys the curve.
             float newAValue = 0;
-            float tempA = 0;
-            float getNewConst = 100f;
-            float func2 = 0;
+            float a = 0;
+            float stepSize = 100f;
+            float ratio = 0;
 
             // Coarse-to-fine search: the step starts at 100 and is cut tenfold each round, and a
             // is advanced while sinh(a)/a stays below the target.
@@ -152,26 +152,26 @@ namespace ProjectSwing
                 {
                     iter++;
 
-                    newAValue = tempA + getNewConst;
-                    func2 = (float)System.Math.Sinh(newAValue) / newAValue;
+                    newAValue = a + stepSize;
+                    ratio = (float)System.Math.Sinh(newAValue) / newAValue;
                     // A step that overflows sinh is skipped; a stays where it is, and the next,
                     // smaller step is tried from there.
-                    if (float.IsInfinity(func2))
+                    if (float.IsInfinity(ratio))
                     {
                         continue;
                     }
-                    else if (func2 == func)
+                    else if (ratio == targetRatio)
                     {
                         notInf = true;
-                        tempA = newAValue;
+                        a = newAValue;
                         break;
                     }
-                    else if (func2 > func)
+                    else if (ratio > targetRatio)
                     {
                         break;
                     }
 
-                    tempA = newAValue;
+                    a = newAValue;
 
                     // Stops after 300 evaluations at the most.
                     if (iter > maxIter)
@@ -182,13 +182,13 @@ namespace ProjectSwing
                 }
 
                 if (notInf) { break; }
-                getNewConst *= 0.1f;
+                stepSize *= 0.1f;
             }
 
             /* Calculate the x coordinate of the vertex, y coordinate of the vertex, and constant, and draw points along the curve */
-            float vertexX = highXSpan / 2f / tempA;
+            float vertexX = highXSpan / 2f / a;
             float vertexY = (xSpan + highXSpan - vertexX * Mathf.Log((length + highY - lowY) / (length - highY + lowY))) / 2f;
-            float const_ = (highY + lowY - length * (float)System.Math.Cosh(tempA) / (float)System.Math.Sinh(tempA)) / 2f;
+            float yOffset = (highY + lowY - length * (float)System.Math.Cosh(a) / (float)System.Math.Sinh(a)) / 2f;
 
             // now build the range of points along the catenary
             float segments = _steps - 1; // steps is simply the number of points wanted. Will always be two or more
@@ -201,7 +201,7 @@ namespace ProjectSwing
 
                 Vector3 newPos = Vector3.zero;
                 newPos.x = Mathf.Lerp(start.x, end.x, delta);
-                newPos.y = vertexX * (float)System.Math.Cosh((delta * unmanagedDistance - vertexY) / vertexX) + const_;
+                newPos.y = vertexX * (float)System.Math.Cosh((delta * horizontalDistance - vertexY) / vertexX) + yOffset;
                 newPos.z = zPos;
                 _points[seg] = newPos;
             }
