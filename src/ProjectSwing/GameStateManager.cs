@@ -121,11 +121,11 @@ namespace ProjectSwing
         }
 
         // pause on focus change outside the editor
-        private void OnApplicationFocus(bool isPaused)
+        private void OnApplicationFocus(bool hasFocus)
         {
             // The parameter is true when focus is gained, so the game pauses when focus is lost.
             // PauseGame only acts while in the Playing state.
-            if (!isPaused && !Application.isEditor) PauseGame();
+            if (!hasFocus && !Application.isEditor) PauseGame();
         }
         #endregion
     }
