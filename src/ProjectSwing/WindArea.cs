@@ -88,11 +88,11 @@ namespace ProjectSwing
             var forceMultiplier = _effectCurve.Evaluate(currentDistPercent);
 
             // Calculate the total force, with max effect & a reduction multiplier
-            var forceforce = forceMultiplier * _maxEffect * _effectMultiplier * FORCE_MULTIPLIER;
+            var force = forceMultiplier * _maxEffect * _effectMultiplier * FORCE_MULTIPLIER;
 
             // An impulse on every physics step while inside. Example: curve 1 × effect 10 × 1 ×
             // 0.007 gives 0.07 per step.
-            playerRidgid.AddForce(transform.up * forceforce, ForceMode2D.Impulse);
+            playerRidgid.AddForce(transform.up * force, ForceMode2D.Impulse);
 
             // Reduce effect over time
             if (Time.time > _timeEntered + START_REDUCING_TIME)
