@@ -42,8 +42,8 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
             }
             // Impact speed along the contact normal; it sets both the spin and the slow-motion
             // threshold.
-            var direction = Vector3.Dot(collision.contacts[0].normal, collision.relativeVelocity);
-            _rigidbody.angularVelocity = direction * ANGULAR_VELOCITY_FACTOR;
+            var impactSpeed = Vector3.Dot(collision.contacts[0].normal, collision.relativeVelocity);
+            _rigidbody.angularVelocity = impactSpeed * ANGULAR_VELOCITY_FACTOR;
             // A random spin direction so hits do not all look the same.
             if (Random.value < 0.5f)
                 _rigidbody.angularVelocity *= -1f;
@@ -51,7 +51,7 @@ namespace ProjectSwing.Enemies.EnemyBehaviours
             var hitPlayer = collision.collider.GetComponent<PlayerMain>();
             // Only a fast enough hit by the player counts, giving slow motion and a stronger
             // knockback.
-            if (hitPlayer != null && direction > MIN_IMPACT_FORCE_FOR_SLOWMO)
+            if (hitPlayer != null && impactSpeed > MIN_IMPACT_FORCE_FOR_SLOWMO)
             {
                 D.slowMotion.TriggerSlowMotion();
                 _rigidbody.velocity *= IMPACT_EXAGGERATION;
