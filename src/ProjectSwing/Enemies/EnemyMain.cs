@@ -47,7 +47,7 @@ namespace ProjectSwing.Enemies
             D.gameEvents.playerExploded -= OnPlayerExploded;
         }
 
-        private void OnPlayerExploded(Vector3 a)
+        private void OnPlayerExploded(Vector3 position)
         {
             if (_state != State.Idle &&
                 _state != State.FlyingAway &&
