@@ -29,8 +29,7 @@ namespace ProjectSwing
                 }
             }
 
-            best = nearest > maxDist ? null : best;
-            return best;
+            return nearest > maxDist ? null : best;
         }
 
         private void OnEnable() => points.Add(this);

@@ -125,9 +125,8 @@ namespace ProjectSwing.CameraControl
         {
             var cam = Camera.main;
             var screenAspect = (float)Screen.width / Screen.height;
-            var horizontalBound = cam.orthographicSize * screenAspect;
 
-            return horizontalBound;
+            return cam.orthographicSize * screenAspect;
         }
 
         public static float GetCameraTop()

@@ -102,9 +102,7 @@ namespace ProjectSwing.Enemies
 
             EnemyBehaviour behaviour = _stateToBehaviour[_state];
 
-            State tempNextState = behaviour.OnUpdate();
-
-            ChangeState(tempNextState);
+            ChangeState(behaviour.OnUpdate());
         }
 
         private void ChangeState(State newState)
