@@ -30,13 +30,13 @@ namespace ProjectSwing.Player {
         private void DoBounce(Collision2D collision) {
             var contacts = new ContactPoint2D[collision.contactCount];
             collision.GetContacts(contacts);
-            Vector2 context = Vector2.zero;
+            Vector2 normalSum = Vector2.zero;
             // Summed contact normals give an average push direction; if they cancel to zero,
             // normalized is zero and no force is applied.
             foreach(var contact in contacts) {
-                context += contact.normal;
+                normalSum += contact.normal;
             }
-            _rigidBody.AddForce(context.normalized*BOUNCE_FORCE, ForceMode2D.Impulse);
+            _rigidBody.AddForce(normalSum.normalized*BOUNCE_FORCE, ForceMode2D.Impulse);
         }
     }
 }
