@@ -245,21 +245,21 @@ namespace ProjectSwing.Segments
 
 					int selectedDifficulty = Mathf.RoundToInt(_difficultySelectionEasing(lowerDifficultyBound, upperDifficultyBound, (float)_segmentRandom.NextDouble()));
 
-					var ele = _normalSegmentToDifficulty
+					var validSegments = _normalSegmentToDifficulty
 						.Where(kvp =>
 								kvp.Value >= selectedDifficulty - difficultyVariance &
 								kvp.Value <= selectedDifficulty + difficultyVariance &
 								prevSegments.All(s => s.id != kvp.Key.id))
 						.Select(kvp => kvp.Key);
 
-					int validSegmentsCount = ele.Count();
+					int validSegmentsCount = validSegments.Count();
 					if (validSegmentsCount == 0)
 					{
 						difficultyVariance++;
 					}
 					else
 					{
-						chosenSegment = ele.ElementAt(_segmentRandom.Next(0, validSegmentsCount));
+						chosenSegment = validSegments.ElementAt(_segmentRandom.Next(0, validSegmentsCount));
 
 						// Half of the picks use the mirrored copy.
 						if (_segmentRandom.NextDouble() < 0.5)
