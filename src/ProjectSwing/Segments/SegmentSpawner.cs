@@ -72,18 +72,18 @@ namespace ProjectSwing.Segments
 			{
 				Segment segment = _indexToInstance[index];
 
-				float	segmentTop = segment.transform.position.y;
+				float	segmentBottom = segment.transform.position.y;
 				// Height is added to the transform y, so this is the upper edge in world space
-				// when height is positive, even though it is named bottom.
-				float	segmentBottom = segmentTop + segment.height;
+				// when height is positive.
+				float	segmentTop = segmentBottom + segment.height;
 
-				bool	segmentIsAboveCamera = segmentTop > cameraTop;
-				bool	segmentIsBelowCamera = segmentBottom < cameraBottom;
+				bool	segmentIsAboveCamera = segmentBottom > cameraTop;
+				bool	segmentIsBelowCamera = segmentTop < cameraBottom;
 
 				float	diff = segmentIsAboveCamera
-					? segmentTop - cameraTop
+					? segmentBottom - cameraTop
 					: segmentIsBelowCamera
-						? cameraBottom - segmentBottom
+						? cameraBottom - segmentTop
 						: 0;
 
 				if (diff > DISTANCE_BEFORE_DESTROY_SEGMENT)
