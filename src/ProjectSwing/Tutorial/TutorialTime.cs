@@ -21,7 +21,7 @@ namespace ProjectSwing.Tutorial
         public TutorialTime()
         {
             // Created inactive so it has no effect until the tutorial starts.
-            _timeUpdater = D.timeManager.AddUpdater(1);
+            _timeUpdater = D.timeManager.AddUpdater(TimeManager.TUTORIAL_TIME_PRIORITY);
             _timeUpdater.isActive = false;
 
             D.gameEvents.startedTutorial += () =>
