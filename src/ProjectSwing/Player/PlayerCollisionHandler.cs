@@ -55,7 +55,7 @@ namespace ProjectSwing.Player {
                 particles.transform.SetPosZ(_particles.transform.position.z);
                 // Particle scale grows with force and is capped at 1. Force 20 gives 0.4, and from
                 // force 50 the scale stays at 1.
-                particles.transform.localScale = Vector3.one * Mathf.Min(1f, PARTICLES_SCALE_FACTOR * impactForce);
+                particles.transform.localScale = Vector3.one * Mathf.Min(MAX_PARTICLES_SCALE, PARTICLES_SCALE_FACTOR * impactForce);
                 Destroy(particles.gameObject, PARTICLE_LIFE_TIME);
 			}
         }
