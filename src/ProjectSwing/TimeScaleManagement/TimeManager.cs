@@ -45,13 +45,13 @@ namespace ProjectSwing.TimeScaleManagement
 		{
 			get
 			{
-				var suspendUpdater = mostImportantUpdater;
-				if (suspendUpdater == null)
+				var winningUpdater = mostImportantUpdater;
+				if (winningUpdater == null)
 				{
 					return normalTimeScale;
 				}
 
-				return suspendUpdater.timeScale;
+				return winningUpdater.timeScale;
 			}
 		}
 
