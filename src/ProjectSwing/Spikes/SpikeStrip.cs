@@ -96,19 +96,19 @@ namespace ProjectSwing.Spikes
 			// polygon's closing edge.
 			for (int i = pointOnPolygonIndex; i != endOnPolygonIndex; i = (i + 1) % points.Length)
 			{
-				var pp = points[(i + 1) % points.Length];
-				var nextDir = (pp - p).normalized;
+				var nextPoint = points[(i + 1) % points.Length];
+				var nextDir = (nextPoint - p).normalized;
 
 				// Segments shorter than a spike are skipped but p stays put, so the spike can span
 				// the next point.
-				if (Vector2.Distance(p, pp) > this.spikeWidth)
+				if (Vector2.Distance(p, nextPoint) > this.spikeWidth)
 				{
 					// Add a new spike
-					Vector2 p11 = p + nextDir * this.spikeWidth;
+					Vector2 spikeEnd = p + nextDir * this.spikeWidth;
 					// The cross product with forward turns the direction 90 degrees in the plane,
 					// so the tip side depends on the walking direction.
-					Vector2 nrm = ((Vector2)Vector3.Cross(Vector3.forward, p11 - p)).normalized;
-					var spikeMiddle = (p + p11) / 2f;
+					Vector2 nrm = ((Vector2)Vector3.Cross(Vector3.forward, spikeEnd - p)).normalized;
+					var spikeMiddle = (p + spikeEnd) / 2f;
 
 					Vector2 offsetVec = nrm * this.offset;
 
@@ -122,23 +122,23 @@ namespace ProjectSwing.Spikes
 
 					newVertices.Add(p + offsetVec);
 					newVertices.Add(spikeMiddle + nrm.normalized * this.spikeHeight + offsetVec);
-					newVertices.Add(p11 + offsetVec);
+					newVertices.Add(spikeEnd + offsetVec);
 
 					// The next spike starts one padding gap after this one ends.
-					p = p11 + nextDir * padding;
+					p = spikeEnd + nextDir * padding;
 				}
 			}
 
 			// Clears triangles before the vertices change, so old indices never point past the new
 			// vertex count.
 			_mesh.triangles = null;
-			var newVertices3 = newVertices.Select(v =>
+			var localVertices = newVertices.Select(v =>
 			{
 				var nv = transform.InverseTransformPoint(v);
 				nv.z = 0;
 				return nv;
 			}).ToArray();
-			_mesh.vertices = newVertices3;
+			_mesh.vertices = localVertices;
 			_mesh.triangles = newTriangles.ToArray();
 			_mesh.uv = newUv.ToArray();
 			_mesh.RecalculateNormals();
@@ -146,9 +146,9 @@ namespace ProjectSwing.Spikes
 
 			// Set collider
 			var col = GetComponent<EdgeCollider2D>();
-			if (col != null && newVertices3.Length > 0)
+			if (col != null && localVertices.Length > 0)
 			{
-				col.points = newVertices3.Select(v => (Vector2)v).ToArray();
+				col.points = localVertices.Select(v => (Vector2)v).ToArray();
 			}
 
 			// Move the start and end to the polygon surface
