@@ -53,15 +53,13 @@ namespace ProjectSwing.PolygonTool
         /// </summary>
         private Node MirrorNodeOnY(Node node)
         {
-            var newNode = new Node()
+            return new Node()
             {
                 position = node.position.SetX(-node.position.x),
                 smooth = node.smooth,
                 smoothHandle2 = node.smoothHandle1.SetX(-node.smoothHandle1.x),
                 smoothHandle1 = node.smoothHandle2.SetX(-node.smoothHandle2.x),
             };
-
-            return newNode;
         }
 
         public void UnsmoothNode(int index)

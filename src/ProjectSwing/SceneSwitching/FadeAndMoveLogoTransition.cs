@@ -71,9 +71,7 @@ namespace ProjectSwing.SceneSwitching
         {
             // Only the fade is run backwards, on a copy, so the original tweens stay intact for
             // the next switch.
-            var fadeCoroutine = _fadeTween.Clone().Reverse(false).Run();
-
-            yield return fadeCoroutine;
+            yield return _fadeTween.Clone().Reverse(false).Run();
 
             Canvas.logo.gameObject.SetActive(false);
             Canvas.image.gameObject.SetActive(false);

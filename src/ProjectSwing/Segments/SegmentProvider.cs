@@ -292,11 +292,9 @@ namespace ProjectSwing.Segments
 			}
 
 			// Never more than 5 above the hardest loaded segment.
-			float	upperBoundDifficulty = Mathf.Min(
+			return Mathf.Min(
 				globalDifficultyIncrease,
 				_highestDifficulity + MAX_UPPER_BOUND_ABOVE_HIGHEST_DIFFICULITY);
-
-			return upperBoundDifficulty;
 		}
 
 		public	float	GetLowerDifficultyBound(int index)
