@@ -157,12 +157,11 @@ namespace ProjectSwing.Platforms
                         !_loadingSaveStorages.Contains(saveStorage))
                     {
                         var capturedSaveStorage = saveStorage;
-                        var closureSaveStorage = saveStorage;
                         saveStorage.WriteSave(saveState, success =>
                         {
                             if (!success)
                             {
-                                Log.Warning("Failed to save to SaveStorage: " + closureSaveStorage);
+                                Log.Warning("Failed to save to SaveStorage: " + capturedSaveStorage);
                                 return;
                             }
 
