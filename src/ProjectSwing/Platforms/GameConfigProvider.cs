@@ -40,10 +40,10 @@ namespace ProjectSwing.Platforms
                 return;
             }
 
-            IGameConfigProvider _prevDb = _bestProviderSoFar;
+            IGameConfigProvider previousProvider = _bestProviderSoFar;
             _bestProviderSoFar = newDatabase;
 
-            if (newDatabase != _prevDb)
+            if (newDatabase != previousProvider)
             {
                 // The provider may answer late. The result is applied only if that provider is
                 // still the best, and a null result keeps the previous config.
