@@ -201,7 +201,7 @@ namespace ProjectSwing.Platforms.Firebase
         {
             var nodeRef = GetNode(path);
 
-            var hasReturned = nodeRef.GetValueAsync().ContinueWith(task =>
+            var readTask = nodeRef.GetValueAsync().ContinueWith(task =>
             {
                 try
                 {
@@ -242,7 +242,7 @@ namespace ProjectSwing.Platforms.Firebase
 
             // On timeout, errorCallback may run even if the read later completes, so the caller
             // can receive both callbacks.
-            CheckForTaskTimeout(hasReturned, "Timed out when retrieving value for path: " + path.PrettyPrint(),errorCallback);
+            CheckForTaskTimeout(readTask, "Timed out when retrieving value for path: " + path.PrettyPrint(),errorCallback);
         }
 
         public void SetValue(string json, Action<bool> onFinished, params string[] path)
@@ -252,7 +252,7 @@ namespace ProjectSwing.Platforms.Firebase
             var nodeRef = GetNode(path);
 
             // A faulted or cancelled task reports false.
-            var hasReturned = nodeRef.SetRawJsonValueAsync(json).ContinueWith(task =>
+            var writeTask = nodeRef.SetRawJsonValueAsync(json).ContinueWith(task =>
             {
                 if(task.Exception != null || task.IsCanceled)
                 {
@@ -268,7 +268,7 @@ namespace ProjectSwing.Platforms.Firebase
             });
 
             // On timeout, false is reported, and a late success may still report true afterwards.
-            CheckForTaskTimeout(hasReturned, 
+            CheckForTaskTimeout(writeTask, 
                                 "Timed out when trying to set path: " + path.PrettyPrint() + " to value: " + json, 
                                 () => onFinished.EnqeueOnMainThread(false));
         }
