@@ -62,8 +62,7 @@ namespace ProjectSwing.Gifts.Backend {
 
 			// The upper bound is exclusive for integers, so the +1 makes maxCoins reachable; Daily
 			// yields 400 to 600 inclusive.
-			int rewardedCoins = UnityEngine.Random.Range(dropTable.minCoins, dropTable.maxCoins + 1);
-			return rewardedCoins;
+			return UnityEngine.Random.Range(dropTable.minCoins, dropTable.maxCoins + 1);
 		}
     }
 }
