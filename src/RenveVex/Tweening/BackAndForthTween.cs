@@ -91,8 +91,8 @@ namespace RenveVex.Tweening
             float closestTMatchDiff = float.PositiveInfinity;
             for (float t = 0; t <= 1; t += 0.01f)
             {
-                var currentT = reverseEasing ? _tween.easing(1, 0, t) : _tween.easing(0, 1, t);
-                var diff = Mathf.Abs(currentT - currentEasingOutput);
+                var easingOutput = reverseEasing ? _tween.easing(1, 0, t) : _tween.easing(0, 1, t);
+                var diff = Mathf.Abs(easingOutput - currentEasingOutput);
                 if (diff < closestTMatchDiff)
                 {
                     closestTMatchDiff = diff;
