@@ -73,8 +73,8 @@ namespace ProjectSwing.UI
 
             // Hearts are laid out left to right at one prefab width apart; the third heart sits at
             // 2 × width.
-            float y = _currentHearts.Count * _lifeWidth;
-            instance.anchoredPosition = new Vector2(y, 0);
+            float x = _currentHearts.Count * _lifeWidth;
+            instance.anchoredPosition = new Vector2(x, 0);
 
             if (_animateHearts)
             {
