@@ -75,13 +75,13 @@ namespace ProjectSwing.UI.Banners
 
         private void AddBackupBanners(List<Banner> banners)
         {
-            // Despite the name this holds the number of banners already collected, so backups are
+            // This holds the number of banners already collected, so backups are
             // only added when no primary banner exists; with 0 collected, MAX_BANNERS - 0 = 3
             // backups are requested.
-            int amountSpotsLeft = banners.Count;
-            if (amountSpotsLeft <= 0)
+            int collectedBanners = banners.Count;
+            if (collectedBanners <= 0)
             {
-                banners.AddRange(GetBackupBanners(MAX_BANNERS - amountSpotsLeft));
+                banners.AddRange(GetBackupBanners(MAX_BANNERS - collectedBanners));
             }
             // Set even when no backups were requested, so later calls before ResetBanners reuse
             // only the backups already chosen.
