@@ -79,7 +79,7 @@ namespace ProjectSwing.UI.Banners
             // only added when no primary banner exists; with 0 collected, MAX_BANNERS - 0 = 3
             // backups are requested.
             int collectedBanners = banners.Count;
-            if (collectedBanners <= 0)
+            if (collectedBanners <= NUM_BANNERS_FOR_BACKUPS)
             {
                 banners.AddRange(GetBackupBanners(MAX_BANNERS - collectedBanners));
             }
