@@ -219,13 +219,13 @@ namespace ProjectSwing.UI.Banners
             float parentHeight = _bannerParent.rect.height;
             float bannerHeight = instance.rect.height;
 
-            float targetYPos = GetOffset(resultingBanners, banner);
+            float targetOffset = GetOffset(resultingBanners, banner);
             
             // New banners start above the parent by the parent height plus their own height, so
             // they slide down from off-screen; staying ones move from where they are.
-            float fromYPos = isNew ? parentHeight + targetYPos + bannerHeight : instance.anchoredPosition.y;
+            float fromYPos = isNew ? parentHeight + targetOffset + bannerHeight : instance.anchoredPosition.y;
             // Offsets grow downward, so the target anchored y is negative.
-            float toYPos = -targetYPos;
+            float toYPos = -targetOffset;
             
             if (Mathf.Approximately(fromYPos, toYPos))
             {
