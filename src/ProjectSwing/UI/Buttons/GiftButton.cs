@@ -65,9 +65,9 @@ namespace ProjectSwing.UI.Buttons
 
         private void UpdateState()
         {
-            int amtAll = D.saveState.ownedGifts.GetIfExists(GiftType.Basic);
-            _amountText.text = amtAll.ToString();
-            gameObject.SetActive(amtAll > 0);
+            int ownedBasicGifts = D.saveState.ownedGifts.GetIfExists(GiftType.Basic);
+            _amountText.text = ownedBasicGifts.ToString();
+            gameObject.SetActive(ownedBasicGifts > 0);
         }
     }
 }
