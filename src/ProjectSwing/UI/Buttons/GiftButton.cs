@@ -33,7 +33,7 @@ namespace ProjectSwing.UI.Buttons
             // This can deactivate the object during awake when no gifts are owned.
             UpdateState();
 
-            _colorTween = (GraphicColorTween)new GraphicColorTween()
+            _colorTween = new GraphicColorTween()
             .WithTarget(_background)
             .From(_background.color)
             .To(new Color(1f, 0.7f, 0f))
@@ -41,7 +41,7 @@ namespace ProjectSwing.UI.Buttons
             .WithEasing(EaseInOutSine)
             .WithPlayMode(PlayMode.PingPong);
 
-            _iconScaleTween = (LocalScaleTween)new LocalScaleTween()
+            _iconScaleTween = new LocalScaleTween()
             .WithTarget(_icon.transform)
             .From(_icon.transform.localScale)
             .To(_icon.transform.localScale * 1.28f)
