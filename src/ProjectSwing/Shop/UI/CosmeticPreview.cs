@@ -3,6 +3,7 @@ using Beldaria.Utility;
 using static Beldaria.Utility.Easing;
 using ProjectSwing.Initialization;
 using ProjectSwing.Shop.Backend;
+using ProjectSwing.UI;
 using UnityEngine;
 
 
@@ -92,7 +93,7 @@ namespace ProjectSwing.Shop.UI
                 spriteRenderer.material     = product.IsOwned() ? _ownedMaterial : (product.model.status == ItemStatus.Secret ? _secretMaterial : _notOwnedMaterial);
                 // Adds to the prefab's own order, keeping its internal layering while lifting it
                 // 1000 above the parent canvas.
-                spriteRenderer.sortingOrder += GetComponentInParent<Canvas>().sortingOrder + 1000;
+                spriteRenderer.sortingOrder += GetComponentInParent<Canvas>().sortingOrder + SortingOrders.UI_LAYER_DIFFERENCE;
                 spriteRenderer.sortingLayerName = "UI";
             }
         }
