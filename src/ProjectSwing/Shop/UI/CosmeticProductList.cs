@@ -162,10 +162,10 @@ namespace ProjectSwing.Shop.UI
             Vector3 viewportDistance = _Params.viewport.position - centerItem.root.position;
             float itemWidth = GetItemWidth(centerItem);
 
-            float contentWidth = centerItem.root.GetComponent<RectTransform>().rect.width;
+            float itemLocalWidth = centerItem.root.GetComponent<RectTransform>().rect.width;
             // Scales spacing into world units by the ratio of the world width to the local width
             // of the item rect.
-            float sidePadding = _Params.contentSpacing * itemWidth / contentWidth;
+            float sidePadding = _Params.contentSpacing * itemWidth / itemLocalWidth;
 
             float frameSize = (itemWidth / 2) + sidePadding/2;
 
