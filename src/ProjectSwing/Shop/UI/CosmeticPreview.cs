@@ -129,14 +129,12 @@ namespace ProjectSwing.Shop.UI
         {
             SpriteRenderer[] spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
             
-            var tween = new SpriteAlphaTween()
+            return new SpriteAlphaTween()
                 .WithTargets(spriteRenderers)
                 .From(0)
                 .To(1)
                 .InDuration(0.5f)
                 .WithEasing(Easing.EaseOutQuart);
-
-            return tween;
         }
     }
 }

@@ -200,9 +200,7 @@ namespace ProjectSwing.Shop.UI
         {
             Vector3[] corners = new Vector3[4];
             item.root.GetComponent<RectTransform>().GetWorldCorners(corners);
-            float width = corners[3].x - corners[0].x;
-
-            return width;
+            return corners[3].x - corners[0].x;
         }
         
         /// <summary>

@@ -75,28 +75,24 @@ namespace ProjectSwing.Shop.UI
         
         private LocalScaleTween CreatePreviewScaleTween(Transform target)
         {
-            var tween = new LocalScaleTween()
+            return new LocalScaleTween()
                 .WithTarget(target)
                 .From(target.localScale)
                 .To(target.localScale * 1.3f)
                 .WithEasing(Easing.EaseOutBack)
                 .InDuration(0.8f)
                 .CapDeltaTime();    
-            
-            return tween;
         }
 
         private LocalPosTween CreatePreviewMoveTween(Transform target)
         {
-            var tween = new LocalPosTween()
+            return new LocalPosTween()
                 .WithTarget(target)
                 .From(target.localPosition)
                 .To(target.localPosition + Vector3.up * 2)
                 .WithEasing(Easing.EaseOutBack)
                 .InDuration(0.8f)
                 .CapDeltaTime();
-
-            return tween;
         }
     }
 }
